@@ -1,0 +1,16 @@
+namespace ControleAcesso.WebForms.Empresa
+{
+    public partial class ConsEmpresa
+    {
+        protected global::System.Web.UI.WebControls.Label Label2;
+        protected global::Utils.Controls.TextBoxUtils txtCNPJ;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnPesquisar;
+        protected global::System.Web.UI.WebControls.Label Label1;
+        protected global::System.Web.UI.WebControls.TextBox txtDesc;
+        protected global::DevExpress.Web.ASPxGridView.ASPxGridView grdConsulta;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnIncluir;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnAlterar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnVisualizar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnExcluir;
+    }
+}
