@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Data;
 using DevExpress.Web.ASPxMenu;
 using ControleAcesso.Classes.Menu;
-using ControleAcesso.Classes.Menu.DsMENUTableAdapters;
 
 namespace ControleAcesso.Classes
 {

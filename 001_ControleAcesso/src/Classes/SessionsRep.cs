@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
-using ControleAcesso.Classes.Menu.DsMENUTableAdapters;
 using System.Data;
 using ControleAcesso.Classes.Menu;
 
