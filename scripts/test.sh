@@ -1,13 +1,17 @@
 #!/usr/bin/env bash
-# Compila e roda os testes: sobe o banco local (se não estiver no ar) e executa dotnet test.
+# Compila e roda os testes: sobe o banco local e o servidor web (se não estiverem no ar) e
+# executa dotnet test.
 set -u
 . "$(dirname "${BASH_SOURCE[0]}")/env.sh"
 cd "$ROOT"
 
 bash scripts/db.sh start || exit 1
+dotnet build Security.sln || exit 1
+bash scripts/web.sh start || exit 1
+export WEB_PORT
 
 saida="$ROOT/.data/dotnet-test.log"
-dotnet test Security.sln 2>&1 | tee "$saida"
+dotnet test Security.sln --no-build 2>&1 | tee "$saida"
 rc=${PIPESTATUS[0]}
 
 # Linha de resumo simples ("N passed, N failed") a partir do resumo do dotnet test.

@@ -69,6 +69,8 @@ namespace ControleAcesso.Classes
             Cadastrar_Usuario_Perfil = 8,
             Cadastrar_Usuario_Departamento = 9,
         };
+        //Dominio Eventos auditados
+        public enum DomEventoCA { Incluir = 1, Alterar = 2, Excluir = 3 };
         //Dominio Funcionalidades do Modulo CF
         public enum DomFuncionalidadeModuloCF
         {

@@ -78,7 +78,7 @@ namespace ControleAcesso.Classes.Empresa
             }
         }
 
-        public System.Web.UI.WebControls.ListItem[] GetListaEmpresaTodas(String descricao, String cnpj, decimal? situacao, decimal? idEmpresa)
+        public System.Web.UI.WebControls.ListItem[] GetListaEmpresaTodas(String descricao, String cnpj, decimal? situacao, decimal? idEmpresa = null)
         {
             try
             {

@@ -257,7 +257,7 @@ namespace ControleAcesso.Classes.Usuario
         }
 
         public decimal SalvarUsuario(DataRow dr, string LoginUsuario, string idEmpresaLogada, string idUsuarioLogado, string SiglaModulo, string UserHostName, string Url,
-            System.Web.UI.Control Pagina, DsUSUARIO.USUARIODEPARTAMENTODataTable UsuarioDepartamento, DsUSUARIO.USUARIOPERFILDataTable UsuarioPerfil, AcoesPagina Acao, decimal? idLocalEsc)
+            System.Web.UI.Control Pagina, DsUSUARIO.USUARIODEPARTAMENTODataTable UsuarioDepartamento, DsUSUARIO.USUARIOPERFILDataTable UsuarioPerfil, AcoesPagina Acao, decimal? idLocalEsc = null)
         {
             using (OleDbConnection cnx = new OleDbConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {

@@ -10,7 +10,7 @@ namespace ControleAcesso.Library.MasterPages
     /// Classe Master de popUp de cadastro, mantem propriedades importantes como titulo da pagina
     /// Uso - Usar em todas páginas de alteração como descrito na interface
     /// </summary>
-    public class PopUpCadastro : System.Web.UI.MasterPage
+    public class Cadastro : System.Web.UI.MasterPage
     {
         /// <summary>
         /// Declared but not read anywhere in this class.

@@ -73,9 +73,9 @@ namespace ControleAcesso.WebForms.Auditoria
             protected void Page_Load(object sender, EventArgs e)
             {
                 if (Request.QueryString["Titulo"] != null)
-                    ((PopUp)Master).Titulo = Server.HtmlEncode(Request.QueryString["Titulo"]);
+                    ((Library.MasterPages.PopUp)Master).Titulo = Server.HtmlEncode(Request.QueryString["Titulo"]);
                 else
-                    ((PopUp)Master).Titulo = string.Empty;
+                    ((Library.MasterPages.PopUp)Master).Titulo = string.Empty;
 
                 if (!this.IsPostBack)
                 {

@@ -12,7 +12,7 @@ using Utils.Classes;
 using Utils.Controls;
 
 using ControleAcesso.Classes.Auditoria;
-using ControleAcesso.Classes.DominioCA;
+using static ControleAcesso.Classes.DominioCA;
 using ControleAcesso.Classes.Empresa;
 
 using Lib;

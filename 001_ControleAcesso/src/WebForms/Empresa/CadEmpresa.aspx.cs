@@ -2,7 +2,7 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web.ASPxTreeList;
-using ControleAcesso.Classes.DominioCA;
+using static ControleAcesso.Classes.DominioCA;
 using ControleAcesso.Classes;
 using System.Collections;
 using ControleAcesso.Classes.Empresa;

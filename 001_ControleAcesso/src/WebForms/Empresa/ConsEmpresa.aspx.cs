@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Utils.Classes;
+using ControleAcesso.Classes;
 using ControleAcesso.Classes.Empresa; 
 using System.Data.OleDb;
 using ControleAcesso.Classes.Auditoria; 

@@ -8,7 +8,6 @@ using ControleAcesso.Classes.Modulo;
 using ControleAcesso.Library.MasterPages;
 using Lib;
 using Utils.Classes;
-using ControleAcesso.Classes.ItemAcesso.DsITEMACESSOTableAdapters;
 
 namespace ControleAcesso.WebForms.ItemAcesso
 {

@@ -18,7 +18,7 @@ using ControleAcesso.Classes.Perfil;
 using ControleAcesso.Classes;
 using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxTabControl;
-using ControleAcesso.Classes.DominioCA;
+using static ControleAcesso.Classes.DominioCA;
 using ControleAcesso.Classes.Modulo;
 using ControleAcesso.Classes.Empresa;
 using Lib;

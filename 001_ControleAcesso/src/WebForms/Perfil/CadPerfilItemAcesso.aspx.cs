@@ -12,12 +12,10 @@ using System.Web.UI.HtmlControls;
 using DevExpress.Web;
 using DevExpress.Web.ASPxTreeList;
 using System.Text;
-using ControleAcesso.Classes.Perfil.DsPERFILTableAdapters;
 using Lib;
 using Utils.Classes;
 using DevExpress.Web.ASPxClasses;
 using ControleAcesso.Classes;
-using ControleAcesso.Classes.Menu.DsMENUTableAdapters;
 using ControleAcesso.Library;
 
 namespace ControleAcesso.WebForms.Perfil

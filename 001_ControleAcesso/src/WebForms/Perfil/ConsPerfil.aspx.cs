@@ -18,7 +18,6 @@ using DevExpress.Web.ASPxEditors;
 using System.Data.SqlClient;
 using Lib;
 using ControleAcesso.Classes.Modulo;
-using ControleAcesso.Classes.AtributoAssinatura;
 
 namespace ControleAcesso.WebForms.Perfil
 {
@@ -225,7 +224,7 @@ namespace ControleAcesso.WebForms.Perfil
                 // and Page_Load store.
                 DsPERFIL.PERFILRow row = (DsPERFIL.PERFILRow)grdConsulta.GetDataRow(grdConsulta.FocusedRowIndex);
 
-                int Id = row.IDPERFIL;
+                int Id = (int)row.IDPERFIL;
 
                 using (OleDbConnection conn = new OleDbConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                     {

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using ControleAcesso.Classes;
 using ControleAcesso.Classes.Usuario;
 using ControleAcesso.Library.MasterPages;
-using ControleAcesso.Classes.Usuario.DsUSUARIOTableAdapters;
 using Utils.Classes;
 using System.Web.Security;
 

@@ -20,7 +20,7 @@ using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxTabControl;
 using System.Net.Mail;
 using ControleAcesso.Classes;
-using ControleAcesso.Classes.DominioCA;
+using static ControleAcesso.Classes.DominioCA;
 
 namespace ControleAcesso.WebForms.Usuario
 {

@@ -12,16 +12,16 @@ using System.Web.UI.HtmlControls;
 using Utils.Classes;
 using ControleAcesso.Library;
 using ControleAcesso.Library.MasterPages;
-using ControleAcesso.Classes.Usuario.DsUSUARIO;
+using static ControleAcesso.Classes.Usuario.DsUSUARIO;
 using ControleAcesso.Classes.Usuario;
 using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxTreeList;
 using DevExpress.Web.ASPxGridView;
 using System.Data.OleDb;
-using ControleAcesso.Classes.Perfil.DsPERFIL;
+using static ControleAcesso.Classes.Perfil.DsPERFIL;
 using ControleAcesso.Classes.Perfil;
 using ControleAcesso.Classes.Auditoria;
-using ControleAcesso.Classes.DominioCA;
+using static ControleAcesso.Classes.DominioCA;
 
 namespace ControleAcesso.WebForms.Usuario
 {

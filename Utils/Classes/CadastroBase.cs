@@ -1,0 +1,7 @@
+namespace Utils.Classes
+{
+    /// <summary>Base das páginas de cadastro.</summary>
+    public class CadastroBase : PaginaModuloBase
+    {
+    }
+}

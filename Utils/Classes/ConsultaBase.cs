@@ -1,0 +1,7 @@
+namespace Utils.Classes
+{
+    /// <summary>Base das páginas de consulta.</summary>
+    public class ConsultaBase : PaginaModuloBase
+    {
+    }
+}

@@ -1,0 +1,70 @@
+using System.Web.UI.WebControls;
+
+namespace Utils.Controls
+{
+    /// <summary>
+    /// Controle ligado a uma coluna: o framework (Utilitarios.Prepara*, ValidaPreenchimento e
+    /// Gravar) lê e escreve o valor da coluna CampoBanco; Required marca o preenchimento obrigatório
+    /// e NomeCampo é o nome mostrado na mensagem.
+    /// </summary>
+    public interface IControleUtils
+    {
+        string CampoBanco { get; set; }
+        string NomeCampo { get; set; }
+        bool Required { get; set; }
+        string Valor { get; set; }
+        bool Enabled { get; set; }
+    }
+
+    public class TextBoxUtils : TextBox, IControleUtils
+    {
+        public string CampoBanco { get; set; }
+        public string NomeCampo { get; set; }
+        public bool Required { get; set; }
+        public string Valor { get { return Text; } set { Text = value; } }
+    }
+
+    internal static class Listas
+    {
+        /// <summary>Seleciona o item da lista com o valor dado (nenhum, se não houver).</summary>
+        public static void Selecionar(ListControl lista, string valor)
+        {
+            lista.ClearSelection();
+            ListItem item = lista.Items.FindByValue(valor ?? "");
+            if (item != null)
+                item.Selected = true;
+        }
+    }
+
+    public class DropDownListUtils : DropDownList, IControleUtils
+    {
+        public string CampoBanco { get; set; }
+        public string NomeCampo { get; set; }
+        public bool Required { get; set; }
+        public string Valor { get { return SelectedValue; } set { Listas.Selecionar(this, value); } }
+    }
+
+    public class RadioButtonListUtils : RadioButtonList, IControleUtils
+    {
+        public string CampoBanco { get; set; }
+        public string NomeCampo { get; set; }
+        public bool Required { get; set; }
+        public string Valor { get { return SelectedValue; } set { Listas.Selecionar(this, value); } }
+    }
+
+    /// <summary>Botão de imagem que troca a imagem quando o mouse passa por cima.</summary>
+    public class HoverImageButton : ImageButton
+    {
+        public string HoverImageUrl { get; set; }
+
+        protected override void AddAttributesToRender(System.Web.UI.HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(HoverImageUrl))
+            {
+                writer.AddAttribute("onmouseover", "this.src='" + ResolveClientUrl(HoverImageUrl) + "'");
+                writer.AddAttribute("onmouseout", "this.src='" + ResolveClientUrl(ImageUrl) + "'");
+            }
+            base.AddAttributesToRender(writer);
+        }
+    }
+}
