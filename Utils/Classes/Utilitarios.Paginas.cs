@@ -175,8 +175,15 @@ namespace Utils.Classes
             if (pagina == null)
                 return;
             foreach (IControleUtils controle in ControlesLigados(pagina))
-                if (linha.Table.Columns.Contains(controle.CampoBanco))
-                    linha[controle.CampoBanco] = string.IsNullOrEmpty(controle.Valor) ? (object)DBNull.Value : controle.Valor.Trim();
+            {
+                if (!linha.Table.Columns.Contains(controle.CampoBanco))
+                    continue;
+                // Vazio vira nulo; numa coluna que não aceita nulo (a chave de uma inclusão) fica o que a linha já tem.
+                if (!string.IsNullOrEmpty(controle.Valor))
+                    linha[controle.CampoBanco] = controle.Valor.Trim();
+                else if (linha.Table.Columns[controle.CampoBanco].AllowDBNull)
+                    linha[controle.CampoBanco] = DBNull.Value;
+            }
         }
 
         private static void PreencherControles(Page pagina, DataRow linha, bool habilitar)
