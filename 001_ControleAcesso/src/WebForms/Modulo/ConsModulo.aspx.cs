@@ -242,7 +242,7 @@ namespace ControleAcesso.WebForms.Modulo
 
         private void RecuperaFiltros()
         {
-            this.txtDesc.Text = FiltrosPesquisa[1];
+            this.txtDesc.Text = FiltrosPesquisa[0];
         }
 
         #endregion
