@@ -64,7 +64,7 @@ namespace Security.Tests
         }
 
         /// <summary>Abre o histórico do registro do formulário: o popup lista a inclusão e a alteração.</summary>
-        private static void ConfereHistorico(Navegador n, string titulo)
+        private static void ConfereHistorico(Navegador n, string titulo, string registro)
         {
             Clicar(n, "btnHistorico");
             Match iframe = Regex.Match(n.Html, "<iframe[^>]*src=\"([^\"]*ConsAuditoria.aspx[^\"]*)\"");
@@ -74,6 +74,7 @@ namespace Security.Tests
             Assert.Contains(titulo, n.Texto);
             Assert.Contains("INCLUSÃO", n.Texto);
             Assert.Contains("ALTERAÇÃO", n.Texto);
+            Assert.Contains(registro, n.Texto);
             n.Abrir(voltar);
         }
         #endregion
@@ -120,7 +121,7 @@ namespace Security.Tests
             Assert.Contains("Visualizar Empresas", n.Texto);
             Assert.Equal("AA" + u, Valor(n, "txtApelido"));
             Assert.True(Desabilitado(n, "txtDesc") && Desabilitado(n, "btnSalvarFechar") && Desabilitado(n, "btnSalvarNovo"));
-            ConfereHistorico(n, "Empresa");
+            ConfereHistorico(n, "Empresa", "EMPRESA: alteração - AA" + u);
 
             // Fechar volta à lista na empresa; excluir a remove do banco.
             Clicar(n, "btnFechar");
@@ -179,7 +180,7 @@ namespace Security.Tests
             Clicar(n, "btnVisualizar", "grdConsulta", "0", "txtDesc", nome, "rbSit", "1");
             Assert.Contains("Visualizar Departamentos", n.Texto);
             Assert.True(Desabilitado(n, "txtDesc") && Desabilitado(n, "ddlEmpresa") && Desabilitado(n, "btnSalvarFechar"));
-            ConfereHistorico(n, "Departamentos");
+            ConfereHistorico(n, "Departamentos", "DEPARTAMENTO: alteração - " + nome + " A2");
 
             Clicar(n, "btnFechar");
             Clicar(n, "btnExcluir", "grdConsulta", "0", "txtDesc", nome, "rbSit", "1");
@@ -216,7 +217,7 @@ namespace Security.Tests
 
             Clicar(n, "btnVisualizar", "grdConsulta", "0", "txtDesc", nome);
             Assert.True(Desabilitado(n, "txtDesc0") && Desabilitado(n, "btnSalvarNovo"));
-            ConfereHistorico(n, "Módulos");
+            ConfereHistorico(n, "Módulos", "MODULO: alteração - " + nome + " A");
 
             // Fechar o formulário também restaura a pesquisa.
             Clicar(n, "btnFechar");
