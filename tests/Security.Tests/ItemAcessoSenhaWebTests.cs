@@ -38,6 +38,9 @@ namespace Security.Tests
             Assert.EndsWith("ConsItemAcesso.aspx", nav.Url.AbsolutePath);
             string id = Convert.ToString(Banco.Escalar("SELECT IDITEMACESSO FROM ITEMACESSO WHERE DESCRICAO = ? AND IDMODULO = 1 AND TIPOOBJ = 1 AND IDPERMISSAOPAI = 1 AND URL = 'WebForms/Teste/Teste.aspx' AND SITUACAO = 1", desc));
             Assert.NotEqual("", id);
+            // a auditoria recebe a estação e a URL cada uma no seu campo
+            Assert.EndsWith("/CadItemAcesso.aspx?Acao=1", Convert.ToString(Banco.Escalar(
+                "SELECT URL FROM AUDITORIA WHERE IDFUNCIONALIDADE = 4 AND TIPOACAO = 'I' AND PK1 = ? AND DESCRICAO LIKE 'ITEMACESSO:%'", id)));
 
             // Pesquisa com os filtros, altera a linha focada
             Clicar(nav, "btnPesquisar", new Dictionary<string, string> { { nav.Nome("txtDesc"), desc }, { nav.Nome("ddlTipoObj"), "1" }, { nav.Nome("rbSituacao"), "1" } });

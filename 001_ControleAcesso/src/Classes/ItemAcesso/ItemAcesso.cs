@@ -423,7 +423,7 @@ namespace ControleAcesso.Classes.ItemAcesso
         }
 
         public void Excluir(String idItemAcesso, String idEmpresaLogada, String idUsuarioLogado, Control Controle, 
-                            String SiglaModulo, String Url, String UserHostName)
+                            String SiglaModulo, String UserHostName, String Url)
         {
             try
             {
@@ -485,7 +485,7 @@ namespace ControleAcesso.Classes.ItemAcesso
 
         public Boolean Salvar(Page pagina,
                                String idEmpresaLogada, String idUsuarioLogado, Control Controle,
-                               String SiglaModulo, String Url, String UserHostName)
+                               String SiglaModulo, String UserHostName, String Url)
         {
             DsITEMACESSO.ITEMACESSODataTable DtItemAcesso = new DsITEMACESSO.ITEMACESSODataTable();
             // The new row starts empty; Gravar is given the page so it can fill the row from the
