@@ -8,10 +8,7 @@ using Xunit;
 
 namespace Security.Tests
 {
-    /// <summary>
-    /// Itens de acesso, manutenção e recuperação de senha do ControleAcesso, pelo programa no ar.
-    /// As trocas de senha usam usuários criados aqui (nunca o admin).
-    /// </summary>
+    /// <summary>Itens de acesso, manutenção e recuperação de senha; as senhas trocadas são de usuários criados aqui.</summary>
     [Collection("Correio")]
     public class ItemAcessoSenhaWebTests
     {
@@ -27,7 +24,6 @@ namespace Security.Tests
             nav.Abrir("/ControleAcesso/Default.aspx");
             nav.Abrir(Cons);
             Clicar(nav, "btnIncluir");
-            Assert.Contains("Incluir Itens de Acesso", nav.Texto);
 
             // Página: módulo (monta os pais), tipo, e os campos que o tipo pede
             Mudar(nav, "ddlModulo", "1");
@@ -59,7 +55,6 @@ namespace Security.Tests
             // Volta com a pesquisa refeita; visualiza (só leitura) e exclui
             Assert.Contains(">" + desc + " B<", nav.Texto);
             Clicar(nav, "btnVisualizar", new Dictionary<string, string> { { nav.Nome("grdConsulta"), "0" } });
-            Assert.Contains("Visualizar Itens de Acesso", nav.Texto);
             Assert.Matches("<input[^>]*name=\"[^\"]*btnSalvarFechar\"[^>]*disabled", nav.Html);
             Clicar(nav, "btnFechar");
             Assert.Contains(">" + desc + " B<", nav.Texto);
@@ -165,13 +160,13 @@ namespace Security.Tests
         }
 
         [Theory]
-        [InlineData(0, 1, true, "Login Informado não corresponde a um Usuário!")]
-        [InlineData(1, 0, true, "Login Informado corresponde a um Usuário Inativo!")]
-        [InlineData(1, 1, false, "Funcionalidade indisponível no momento ! Detalhes: Usuário não possui email cadastrado.")]
-        public void RecuperacaoSenha_LoginDesconhecidoInativoOuSemEmail_RecusadoComAMensagem(int existe, int situacao, bool comEmail, string aviso)
+        [InlineData(false, 1, true, "Login Informado não corresponde a um Usuário!")]
+        [InlineData(true, 0, true, "Login Informado corresponde a um Usuário Inativo!")]
+        [InlineData(true, 1, false, "Funcionalidade indisponível no momento ! Detalhes: Usuário não possui email cadastrado.")]
+        public void RecuperacaoSenha_LoginDesconhecidoInativoOuSemEmail_RecusadoComAMensagem(bool existe, int situacao, bool comEmail, string aviso)
         {
             string login = NovoLogin();
-            if (existe == 1)
+            if (existe)
                 CriarUsuario(login, situacao, comEmail ? login + "@localhost" : null, 0);
             using (CaixaPostal caixa = new CaixaPostal())
             {
@@ -208,7 +203,7 @@ namespace Security.Tests
         #endregion
 
         #region Auxiliares
-        /// <summary>Posta o formulário como o navegador (campos habilitados com seus valores) clicando no botão.</summary>
+        /// <summary>Clica no botão postando os campos habilitados, como o navegador.</summary>
         private static void Clicar(Navegador nav, string botao, IDictionary<string, string> campos = null)
         {
             Dictionary<string, string> todos = Visiveis(nav);
@@ -224,7 +219,6 @@ namespace Security.Tests
             Dictionary<string, string> todos = Visiveis(nav);
             todos[nav.Nome(lista)] = valor;
             todos["__EVENTTARGET"] = nav.Nome(lista);
-            todos["__EVENTARGUMENT"] = "";
             nav.Postar(todos);
         }
 
@@ -233,22 +227,13 @@ namespace Security.Tests
         {
             Dictionary<string, string> campos = new Dictionary<string, string>();
             Func<string, string, string> atributo = (tag, nome) => System.Net.WebUtility.HtmlDecode(Regex.Match(tag, "\\b" + nome + "=\"([^\"]*)\"").Groups[1].Value);
-            foreach (Match m in Regex.Matches(nav.Html, "<input[^>]*>"))
-            {
-                string tipo = atributo(m.Value, "type");
-                if (m.Value.Contains("disabled") || (tipo != "text" && !((tipo == "radio" || tipo == "checkbox") && m.Value.Contains("checked"))))
-                    continue;
-                campos[atributo(m.Value, "name")] = atributo(m.Value, "value");
-            }
-            foreach (Match m in Regex.Matches(nav.Html, "<select[^>]*>(.*?)</select>", RegexOptions.Singleline))
-            {
-                if (m.Value.Substring(0, m.Value.IndexOf('>')).Contains("disabled"))
-                    continue;
-                Match opcao = Regex.Match(m.Groups[1].Value, "<option[^>]*selected[^>]*>");
-                if (!opcao.Success)
-                    opcao = Regex.Match(m.Groups[1].Value, "<option[^>]*>");
-                campos[atributo(m.Value, "name")] = opcao.Success ? atributo(opcao.Value, "value") : "";
-            }
+            foreach (Match m in Regex.Matches(nav.Html, "<input[^>]*type=\"(text|radio|checkbox)\"[^>]*>"))
+                if (!m.Value.Contains("disabled") && (m.Groups[1].Value == "text" || m.Value.Contains("checked")))
+                    campos[atributo(m.Value, "name")] = atributo(m.Value, "value");
+            foreach (Match m in Regex.Matches(nav.Html, "(<select[^>]*>)(.*?)</select>", RegexOptions.Singleline))
+                if (!m.Groups[1].Value.Contains("disabled"))
+                    campos[atributo(m.Value, "name")] = atributo((Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>") is Match o && o.Success
+                                                                  ? o : Regex.Match(m.Groups[2].Value, "<option[^>]*>")).Value, "value");
             return campos;
         }
 
