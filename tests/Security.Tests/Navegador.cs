@@ -31,12 +31,12 @@ namespace Security.Tests
         }
 
         /// <summary>Entra como o usuário teria entrado: com o ticket que o login emitiria.</summary>
-        public static Navegador Autenticado(string alteraSenha = "N")
+        public static Navegador Autenticado(string alteraSenha = "N", int idUsuario = 1, string login = "admin", int idEmpresa = 1)
         {
             Navegador navegador = new Navegador();
-            string dados = "idModulo=ControleAcesso&idUsuario=1&NomeCompleto=ADMINISTRADOR&AlteraSenha=" + alteraSenha +
-                           "&idEmpresa=1&nomeEmpresa=EMPRESA PADRAO&dataHoraLogon=" + DateTime.Now;
-            navegador.DefinirCookie(".SECURITYAUTH", Emissor.Emitir("admin", dados));
+            string dados = "idModulo=ControleAcesso&idUsuario=" + idUsuario + "&NomeCompleto=ADMINISTRADOR&AlteraSenha=" + alteraSenha +
+                           "&idEmpresa=" + idEmpresa + "&nomeEmpresa=EMPRESA PADRAO&dataHoraLogon=" + DateTime.Now;
+            navegador.DefinirCookie(".SECURITYAUTH", Emissor.Emitir(login, dados));
             return navegador;
         }
 

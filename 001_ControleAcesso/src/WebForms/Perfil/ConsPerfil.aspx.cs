@@ -77,7 +77,7 @@ namespace ControleAcesso.WebForms.Perfil
 
             // A fresh search, or no stored results, starts from an empty table so the grid shows
             // nothing until the user searches.
-            if (DadosPesquisa == null || Utilitarios.GetAcao() == AcoesPagina.Consultar)
+            if (DadosPesquisa == null || Utilitarios.GetAcao() == AcoesPagina.Nenhum)
                 DadosPesquisa = new DsPERFIL.PERFILDataTable();
             else
             {
