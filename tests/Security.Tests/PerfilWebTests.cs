@@ -109,5 +109,65 @@ namespace Security.Tests
             Assert.EndsWith("/CadPerfil.aspx", navegador.Url.AbsolutePath);
             Assert.Equal(antes, Convert.ToInt32(Banco.Escalar(semDescricao)));
         }
+
+        [Fact]
+        public void ItensDeAcesso_EscolhidosNoPerfil_SaoOMenuEAsPermissoesDoUsuario()
+        {
+            // Um perfil do módulo CA na empresa 1 e um usuário (senha "teste") só com ele.
+            string descricao = Unico("PERFIL ITENS");
+            string login = Unico("perfil").Replace(" ", "").ToLower();
+            Banco.Escalar("INSERT INTO PERFIL (IDPERFIL, DESCRICAO, SITUACAO, IDMODULO) VALUES (SEQ_PERFIL.NEXTVAL, ?, 1, 1)", descricao);
+            decimal idPerfil = Convert.ToDecimal(Banco.Escalar("SELECT IDPERFIL FROM PERFIL WHERE DESCRICAO = ?", descricao));
+            Banco.Escalar("INSERT INTO PERFILEMPRESA (IDPERFILEMPRESA, IDPERFIL, IDEMPRESA) VALUES (SEQ_PERFILEMPRESA.NEXTVAL, ?, 1)", idPerfil);
+            Banco.Escalar("INSERT INTO USUARIO (IDUSUARIO, LOGIN, NOMECOMPLETO, SENHA, SITUACAO, ALTSENHAPRXLOGIN, TIPOACESSO) " +
+                          "VALUES (SEQ_USUARIO.NEXTVAL, ?, ?, UPPER(MD5('teste')), 1, 0, 1)", login, login.ToUpper());
+            int idUsuario = Convert.ToInt32(Banco.Escalar("SELECT IDUSUARIO FROM USUARIO WHERE LOGIN = ?", login));
+            Banco.Escalar("INSERT INTO USUARIODEPARTAMENTO (IDUSUARIO, IDDEPARTAMENTO, SITUACAO) VALUES (?, 1, 1)", idUsuario);
+            Banco.Escalar("INSERT INTO USUARIOPERFIL (IDUSUARIO, IDPERFIL) VALUES (?, ?)", idUsuario, idPerfil);
+
+            Navegador navegador = Pesquisar(descricao);
+            Clicar(navegador, "btnItemAcesso");
+            Assert.Contains("/CadPerfilItemAcesso.aspx?Acao=2&Id=" + idPerfil, navegador.Url.PathAndQuery);
+            // Na árvore: o menu Cadastros, as páginas Perfil, Cadastro de Perfil e Empresa (uma de cada vez).
+            foreach (string item in new[] { "1", "6", "14", "2" })
+                Clicar(navegador, "btnAdd", new Dictionary<string, string> { { "tvItensMenu", "1" }, { "tvItensMenu$S", item } });
+            Assert.Contains("Todos os Itens de Menu foram inseridos com sucesso.", navegador.Texto);
+            navegador.ClicarLink("Operações Restritas");
+            Clicar(navegador, "btnAddOperacao", new Dictionary<string, string> { { "ddlItemAcesso", "24" } });
+            navegador.ClicarLink("Botões");
+            Clicar(navegador, "btnAddBotoes", new Dictionary<string, string> { { "ddlBotoes", "20" } });
+
+            // Na grade: a página Perfil (2ª linha) perde a exclusão; a página Empresa sai.
+            string grade = navegador.Nome("grdItem");
+            navegador.PostBack(grade, "E1");
+            navegador.Postar(new Dictionary<string, string>
+            {
+                { "__EVENTTARGET", grade }, { "__EVENTARGUMENT", "U" }, { grade + "$E3", "1" }, { grade + "$E4", "1" }, { grade + "$E5", "1" }
+            });
+            Clicar(navegador, "btnExcluir", new Dictionary<string, string> { { "grdItem$S", idPerfil + "2" } });
+            Assert.DoesNotContain("<td>Empresa</td>", navegador.Texto);
+            Clicar(navegador, "btnSalvarFechar");
+            Assert.EndsWith("/ConsPerfil.aspx", navegador.Url.AbsolutePath);
+            Assert.Equal("1,6,14,20,24", Banco.Escalar("SELECT GROUP_CONCAT(IDITEMACESSO ORDER BY IDITEMACESSO) FROM PERFILITEMACESSO WHERE IDPERFIL = ?", idPerfil));
+            Assert.Equal("1110", Banco.Escalar("SELECT CONCAT(PERMITEVIS, PERMITEINC, PERMITEALT, PERMITEEXC) FROM PERFILITEMACESSO WHERE IDPERFIL = ? AND IDITEMACESSO = 6", idPerfil));
+
+            // O usuário vê no menu só a página Perfil, e nela o que o perfil permite.
+            Navegador usuario = Navegador.Autenticado("N", idUsuario, login);
+            usuario.Abrir("/ControleAcesso/Default.aspx");
+            Assert.Contains("href=\"" + ConsPerfil + "\"", usuario.Texto);
+            Assert.DoesNotContain("ConsEmpresa.aspx", usuario.Texto);
+            Assert.DoesNotContain("ConsUsuario.aspx", usuario.Texto);
+            usuario.Abrir(ConsPerfil);
+            Clicar(usuario, "btnPesquisar", new Dictionary<string, string> { { "txtDesc", descricao } });
+            Assert.Contains("<td>" + descricao + "</td>", usuario.Texto);
+            Assert.DoesNotMatch("name=\"[^\"]*btnAlterar\"[^>]*disabled", usuario.Html);
+            Assert.DoesNotMatch("name=\"[^\"]*btnItemAcesso\"[^>]*disabled", usuario.Html);
+            Assert.Matches("name=\"[^\"]*btnExcluir\"[^>]*disabled", usuario.Html);
+            // Sem ADM_MULT_EMP o perfil novo fica com a empresa logada, sem escolher outra.
+            Clicar(usuario, "btnIncluir");
+            Assert.Contains("<td>EMPRESA PADRAO</td>", usuario.Texto);
+            Assert.Matches("name=\"[^\"]*ddlEmpresa\"[^>]*aspNetDisabled", usuario.Html);
+            Assert.Matches("name=\"[^\"]*btnAdd\"[^>]*disabled", usuario.Html);
+        }
     }
 }
