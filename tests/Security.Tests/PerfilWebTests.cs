@@ -169,5 +169,48 @@ namespace Security.Tests
             Assert.Matches("name=\"[^\"]*ddlEmpresa\"[^>]*aspNetDisabled", usuario.Html);
             Assert.Matches("name=\"[^\"]*btnAdd\"[^>]*disabled", usuario.Html);
         }
+
+        [Fact]
+        public void Parametros_MostraOsDaEmpresa_GravaNovosEAlterados()
+        {
+            const string CadParametro = "/ControleAcesso/WebForms/Parametro/CadParametro.aspx";
+            Navegador navegador = Navegador.Autenticado();
+            navegador.Abrir("/ControleAcesso/Default.aspx");
+            Assert.Contains("href=\"" + CadParametro + "\"", navegador.Texto);
+            navegador.Abrir(CadParametro);
+            string sql = "SELECT VALORPARAMETRO FROM PARAMETRO WHERE IDEMPRESA = 1 AND SIGLA = 'CA' AND NOMEPARAMETRO = ?";
+            string remetente = (string)Banco.Escalar(sql, "CADUSUARIOEMAILREMETENTE");
+            Assert.Contains("value=\"" + remetente + "\"", navegador.Texto);
+            Assert.Contains("<option selected=\"selected\" value=\"" + Banco.Escalar(sql, "DEPARTUSUARIOESCOLAR") + "\">", navegador.Texto);
+
+            // Numa empresa nova (sem parâmetros) os valores entram como parâmetros novos; depois mudam.
+            string apelido = Unico("EMPRESA PARAMETRO");
+            string empresa = NovaEmpresa(apelido).ToString();
+            Banco.Escalar("INSERT INTO DEPARTAMENTO (IDDEPARTAMENTO, IDEMPRESA, DESCRICAO, SITUACAO) VALUES (SEQ_DEPARTAMENTO.NEXTVAL, ?, ?, 1)", empresa, apelido);
+            string departamento = Convert.ToString(Banco.Escalar("SELECT IDDEPARTAMENTO FROM DEPARTAMENTO WHERE DESCRICAO = ?", apelido));
+            navegador = Navegador.Autenticado("N", 1, "admin", int.Parse(empresa));
+            navegador.Abrir("/ControleAcesso/Default.aspx");
+            navegador.Abrir(CadParametro);
+            Assert.DoesNotContain("value=\"" + remetente + "\"", navegador.Texto);
+            Dictionary<string, string> campos = new Dictionary<string, string>
+            {
+                { "ddlDepUsuarioEscolar", departamento }, { "txtEmailRemetente", "novo@localhost" }, { "txtEmailNomeRemetente", apelido },
+                { "txtEmailSMTP", "127.0.0.1" }, { "txtEmailUsuarioAut", "usuario" }, { "txtEmailSenhaAut", "senha" }
+            };
+            Clicar(navegador, "btnSalvarFechar", campos);
+            Assert.EndsWith("/ControleAcesso/Default.aspx", navegador.Url.AbsolutePath);
+            PARAMETRO parametro = new PARAMETRO();
+            Assert.Equal(departamento, parametro.GetValorParametro(empresa, "CA", null, null, "DEPARTUSUARIOESCOLAR"));
+            Assert.Equal("senha", parametro.GetValorParametro(empresa, "CA", "VTMANAGER", null, "CADUSUARIOEMAILSENHAAUT"));
+
+            navegador.Abrir(CadParametro);
+            Assert.Contains("value=\"novo@localhost\"", navegador.Texto);
+            campos["txtEmailRemetente"] = "alterado@localhost";
+            campos["txtEmailSenhaAut"] = "";
+            Clicar(navegador, "btnSalvarFechar", campos);
+            Assert.Equal("alterado@localhost", parametro.GetValorParametro(empresa, "CA", null, null, "CADUSUARIOEMAILREMETENTE"));
+            Assert.Equal("senha", parametro.GetValorParametro(empresa, "CA", null, null, "CADUSUARIOEMAILSENHAAUT"));
+            Assert.Equal(6m, Convert.ToDecimal(Banco.Escalar("SELECT COUNT(*) FROM PARAMETRO WHERE IDEMPRESA = ?", empresa)));
+        }
     }
 }
