@@ -7,7 +7,7 @@
                     <dx:ContentControl ID="ContentControl1" runat="server">
                         <p>
                             <asp:Label ID="Label6" runat="server" Text="Código:" />
-                            <utils:TextBoxUtils ID="txtCodigo" runat="server" CampoBanco="IDUSUARIO" NomeCampo="Código" Enabled="false" />
+                            <utils:TextBoxUtils ID="txtCodigo" runat="server" CampoBanco="IDUSUARIO" NomeCampo="Código" ReadOnly="true" />
                         </p>
                         <p>
                             <asp:Label ID="Label12" runat="server" Text="Tipo de Acesso:" />
