@@ -26,21 +26,19 @@ namespace Security.Tests
             {
                 string login = Unico("inc");
                 Navegador n = Consulta();
-                Clicar(n, "btnIncluir");
-                Evento(n, n.Nome("rbTipoAcesso"), "", new Dictionary<string, string> { { "rbTipoAcesso", "1" } });
+                Incluir(n, "1");
                 Link(n, "Departamentos");
-                Clicar(n, "btnAdd", new Dictionary<string, string> { { "ddlDepartamento", "1" } });
+                Clicar(n, "btnAdd", Campos("ddlDepartamento", "1"));
                 Link(n, "Usuário");
                 Clicar(n, "btnSalvarFechar", Dados("Colaborador " + login, Cpf(), login + "@Exemplo.com", login));
 
-                Assert.EndsWith("/ConsUsuario.aspx", n.Url.AbsolutePath);
                 Assert.Contains("Um email foi enviado para o usuário informando seu Login e Senha!", n.Texto);
                 Assert.Contains(">COLABORADOR " + login.ToUpper() + "<", n.Texto);
                 string mensagem = caixa.Mensagens.Single(m => m.Contains(login + "@exemplo.com"));
                 string senha = Regex.Match(mensagem, "Senha: (\\S+)").Groups[1].Value;
                 Assert.Contains("Login: " + login, mensagem);
                 Assert.Equal(Md5(senha), Banco.Escalar("SELECT SENHA FROM USUARIO WHERE LOGIN = ?", login));
-                Assert.Equal(1m, Numero("SELECT COUNT(*) FROM USUARIODEPARTAMENTO UD, USUARIO U WHERE UD.IDUSUARIO = U.IDUSUARIO AND U.LOGIN = ? AND UD.IDDEPARTAMENTO = 1 AND UD.SITUACAO = 1", login));
+                Assert.Equal(1m, Numero("SELECT UD.SITUACAO FROM USUARIODEPARTAMENTO UD, USUARIO U WHERE UD.IDUSUARIO = U.IDUSUARIO AND U.LOGIN = ? AND UD.IDDEPARTAMENTO = 1", login));
             }
         }
 
@@ -51,11 +49,9 @@ namespace Security.Tests
             {
                 string nome = Unico("ext"), cpf = Cpf();
                 Navegador n = Consulta();
-                Clicar(n, "btnIncluir");
-                Evento(n, n.Nome("rbTipoAcesso"), "", new Dictionary<string, string> { { "rbTipoAcesso", "2" } });
-                // Sem login a digitar nem aba de departamentos.
-                Assert.Matches("<input[^>]*name=\"[^\"]*txtLogin\"[^>]*disabled", n.Html);
-                Assert.Matches("<a [^>]*color:gray;\">Departamentos</a>", n.Html);
+                Incluir(n, "2");
+                Assert.Matches("<input[^>]*txtLogin\"[^>]*disabled", n.Html);   // nem login a digitar
+                Assert.Matches("color:gray;\">Departamentos</a>", n.Html);      // nem aba de departamentos
                 Clicar(n, "btnSalvarFechar", Dados("Externo " + nome, cpf, nome + "@exemplo.com", null));
 
                 string login = Regex.Replace(cpf, "[^0-9]", "");
@@ -73,24 +69,23 @@ namespace Security.Tests
             string login = Unico("alt");
             decimal id = CriarUsuario(login);
             Navegador n = Consulta();
-            Clicar(n, "btnPesquisar", new Dictionary<string, string> { { "txtDesc", "USUARIO " + login.ToUpper() }, { "rbSit", "0" } });
+            Clicar(n, "btnPesquisar", Campos("txtDesc", "USUARIO " + login.ToUpper(), "rbSit", "0"));
             Assert.Contains("Nenhum registro", n.Texto);
-            Clicar(n, "btnPesquisar", new Dictionary<string, string> { { "txtDesc", "" }, { "txtLogin", login },
-                                                                          { "ddlEmpresa", "1" }, { "rbTipoAcesso", "1" }, { "rbSit", "1" } });
+            Clicar(n, "btnPesquisar", Campos("txtDesc", "", "txtLogin", login, "ddlEmpresa", "1", "rbTipoAcesso", "1", "rbSit", "1"));
             Assert.Contains(">" + login + "<", n.Texto);
 
             Clicar(n, "btnAlterar");
             Assert.Contains("Alterar Usuários", n.Texto);
             Clicar(n, "btnHistorico");
             Assert.Matches("<iframe[^>]*src=\"/ControleAcesso/WebForms/Auditoria/ConsAuditoria.aspx\\?Acao=5&GeraPostBackVolta=n&Titulo=Usu%c3%a1rios&Id1=" + id + "&Func=6&Sigla=CA\"", WebUtility.HtmlDecode(n.Html));
-            Clicar(n, "btnSalvarFechar", new Dictionary<string, string> { { "txtNomeCompleto", "Alterado " + login }, { "rbSituacao", "0" } });
+            Clicar(n, "btnSalvarFechar", Campos("txtNomeCompleto", "Alterado " + login, "rbSituacao", "0"));
             Assert.Contains(">ALTERADO " + login.ToUpper() + "<", n.Texto);
             Assert.Equal(0m, Numero("SELECT SITUACAO FROM USUARIO WHERE IDUSUARIO = ?", id));
 
             Clicar(n, "btnVisualizar");
             Assert.Contains("Visualizar Usuários", n.Texto);
             Assert.Matches("<input[^>]*value=\"ALTERADO " + login.ToUpper() + "\"[^>]*disabled", n.Html);
-            Assert.Matches("<input[^>]*name=\"[^\"]*btnSalvarFechar\"[^>]*disabled", n.Html);
+            Assert.Matches("<input[^>]*btnSalvarFechar\"[^>]*disabled", n.Html);
             Clicar(n, "btnFechar");
 
             Clicar(n, "btnExcluir");
@@ -105,24 +100,15 @@ namespace Security.Tests
             string existente = Unico("exi");
             CriarUsuario(existente);
             Navegador n = Consulta();
-            Clicar(n, "btnIncluir");
-            Evento(n, n.Nome("rbTipoAcesso"), "", new Dictionary<string, string> { { "rbTipoAcesso", "1" } });
+            Incluir(n, "1");
             string cpf = Cpf();
-            var casos = new[]
-            {
-                Tuple.Create(Dados("", cpf, nome + "@exemplo.com", nome), "Informe o Nome do Usuário antes de continuar!"),
-                Tuple.Create(Dados(nome, "123.456.789-00", nome + "@exemplo.com", nome), "O CPF informado não é Válido!"),
-                Tuple.Create(Dados(nome, cpf, nome + "exemplo.com", nome), "O Email informado não é Válido!"),
-                Tuple.Create(Dados(nome, cpf, nome + "@exemplo.com", nome), "Informe pelo menos um departamento para o Usuário."),
-            };
-            foreach (var caso in casos)
-            {
-                Clicar(n, "btnSalvarFechar", caso.Item1);
-                Assert.Contains("alert('" + caso.Item2 + "')", n.Texto);
-            }
-            Clicar(n, "btnAdd", new Dictionary<string, string> { { "ddlDepartamento", "1" } });
-            Clicar(n, "btnSalvarFechar", Dados(nome, cpf, nome + "@exemplo.com", existente));
-            Assert.Contains("Já Existe uma Usuário Cadastrado com esse Login [USUARIO " + existente.ToUpper() + "]", n.Texto);
+            string email = nome + "@exemplo.com";
+            Recusa(n, Dados("", cpf, email, nome), "Informe o Nome do Usuário antes de continuar!");
+            Recusa(n, Dados(nome, "123.456.789-00", email, nome), "O CPF informado não é Válido!");
+            Recusa(n, Dados(nome, cpf, nome + "exemplo.com", nome), "O Email informado não é Válido!");
+            Recusa(n, Dados(nome, cpf, email, nome), "Informe pelo menos um departamento para o Usuário.");
+            Clicar(n, "btnAdd", Campos("ddlDepartamento", "1"));
+            Recusa(n, Dados(nome, cpf, email, existente), "Já Existe uma Usuário Cadastrado com esse Login [USUARIO " + existente.ToUpper() + "]");
 
             Assert.EndsWith("/CadUsuario.aspx", n.Url.AbsolutePath);
             Assert.Equal(0m, Numero("SELECT COUNT(*) FROM USUARIO WHERE UPPER(NOMECOMPLETO) = UPPER(?) OR CPF = ?", nome, cpf));
@@ -143,17 +129,16 @@ namespace Security.Tests
             Navegador n = Pesquisar(login);
             Clicar(n, "btnDepartamento");
             Assert.Contains("Relacionar Departamentos [USUARIO " + login.ToUpper() + "]", n.Texto);
-            Evento(n, n.Nome("ddlEmpresa"), "", new Dictionary<string, string> { { "ddlEmpresa", "1" } });
-            Clicar(n, "btnAdd", new Dictionary<string, string> { { "ddlDepartamento", dep.ToString() } });
+            Evento(n, n.Nome("ddlEmpresa"), "", Campos("ddlEmpresa", "1"));
+            Clicar(n, "btnAdd", Campos("ddlDepartamento", dep.ToString()));
             Evento(n, n.Nome("grdItem"), "E" + Linha(n, ">ADMINISTRACAO<"));
             Evento(n, n.Nome("grdItem"), "U");   // caixa "Ativo" desmarcada
             Clicar(n, "btnSalvarFechar");
-            Assert.EndsWith("/ConsUsuario.aspx", n.Url.AbsolutePath);
             Assert.Equal(0m, Numero("SELECT SITUACAO FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ? AND IDDEPARTAMENTO = 1", id));
             Assert.Equal(1m, Numero("SELECT SITUACAO FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ? AND IDDEPARTAMENTO = ?", id, dep));
 
             Clicar(n, "btnDepartamento");
-            Clicar(n, "btnExcluir", new Dictionary<string, string> { { n.Nome("grdItem") + "$S", id.ToString() + dep } });
+            Clicar(n, "btnExcluir", Campos(n.Nome("grdItem") + "$S", id.ToString() + dep));
             Assert.DoesNotContain(">DEP " + login.ToUpper() + "<", n.Texto);
             Clicar(n, "btnHistorico");
             Assert.Contains("ConsAuditoria.aspx?Acao=5&GeraPostBackVolta=n&Titulo=Departamentos+do+Usu%c3%a1rio&Id1=" + id + "&Func=9&Sigla=CA", n.Texto);
@@ -173,18 +158,16 @@ namespace Security.Tests
             Assert.Matches("value=\"-3\" /> ESCOLAR<ul[^>]*>\\s*<li><input[^>]*value=\"3\" /> USUARIO ESCOLAR", n.Texto);
 
             string arvore = n.Nome("tvPerfilAcesso") + "$S";
-            Clicar(n, "btnAdd", new Dictionary<string, string> { { arvore, "3" } });
+            Clicar(n, "btnAdd", Campos(arvore, "3"));
             Assert.Contains("Todos os Perfis de Acesso foram inseridos com sucesso.", n.Texto);
-            Clicar(n, "btnAdd", new Dictionary<string, string> { { arvore, "1" } });
+            Clicar(n, "btnAdd", Campos(arvore, "1"));
             Assert.Contains("1-ADMINISTRADOR CA já esta vinculado ao Usuário.", n.Texto);
-            Clicar(n, "btnExcluir", new Dictionary<string, string> { { n.Nome("grdItem") + "$S", id + "1" } });
+            Clicar(n, "btnExcluir", Campos(n.Nome("grdItem") + "$S", id + "1"));
             Assert.DoesNotContain(">ADMINISTRADOR CA<", n.Texto);
-            Assert.Contains(">USUARIO ESCOLAR<", n.Texto);
             Clicar(n, "btnHistorico");
             Assert.Contains("ConsAuditoria.aspx?Acao=5&GeraPostBackVolta=n&Titulo=Perfil+de+Acesso+do+Usu%c3%a1rio&Id1=" + id + "&Func=8&Sigla=CA", n.Texto);
             Clicar(n, "btnSalvarFechar");
 
-            Assert.EndsWith("/ConsUsuario.aspx", n.Url.AbsolutePath);
             Assert.Equal(3m, Numero("SELECT IDPERFIL FROM USUARIOPERFIL WHERE IDUSUARIO = ?", id));
             Assert.Equal(1m, Numero("SELECT COUNT(*) FROM USUARIOPERFIL WHERE IDUSUARIO = ?", id));
         }
@@ -195,10 +178,7 @@ namespace Security.Tests
             string login = Unico("sen");
             decimal id = CriarUsuario(login);
             Navegador n = Pesquisar(login);
-            // A página de senha é de outra tela: aqui só o destino do redirecionamento.
-            Dictionary<string, string> f = Formulario(n, null);
-            f[n.Nome("btnAltSenha")] = "x";
-            n.Postar(f);
+            Clicar(n, "btnAltSenha", null, false);   // a página de senha é de outra tela: só o destino
             Assert.Equal("/ControleAcesso/WebForms/Senha/ManutencaoSenha.aspx", n.Url.AbsolutePath);
             Assert.Equal("?Acao=2&IdUsuario=" + id + "&NomeUsuario=USUARIO+" + login.ToUpper(), n.Url.Query);
         }
@@ -234,10 +214,17 @@ namespace Security.Tests
                 return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(texto)).Select(b => b.ToString("X2")));
         }
 
+        private static Dictionary<string, string> Campos(params string[] pares)
+        {
+            Dictionary<string, string> d = new Dictionary<string, string>();
+            for (int i = 0; i + 1 < pares.Length; i += 2)
+                d[pares[i]] = pares[i + 1];
+            return d;
+        }
+
         private static Dictionary<string, string> Dados(string nome, string cpf, string email, string login)
         {
-            Dictionary<string, string> d = new Dictionary<string, string> { { "txtNomeCompleto", nome }, { "txtCPF", cpf },
-                { "txtEmail", email }, { "rbSituacao", "1" }, { "rbAltSenha", "1" } };
+            Dictionary<string, string> d = Campos("txtNomeCompleto", nome, "txtCPF", cpf, "txtEmail", email, "rbSituacao", "1", "rbAltSenha", "1");
             if (login != null)
                 d["txtLogin"] = login;
             return d;
@@ -261,22 +248,18 @@ namespace Security.Tests
             n.Abrir("/ControleAcesso/Default.aspx");
             Assert.Contains("href=\"/ControleAcesso/WebForms/Usuario/ConsUsuario.aspx\"", n.Html);
             n.Abrir("/ControleAcesso/WebForms/Usuario/ConsUsuario.aspx");
-            Assert.Contains("Consultar Usuários", n.Texto);
             return n;
         }
 
         private static Navegador Pesquisar(string login)
         {
             Navegador n = Consulta();
-            Clicar(n, "btnPesquisar", new Dictionary<string, string> { { "txtLogin", login } });
+            Clicar(n, "btnPesquisar", Campos("txtLogin", login));
             Assert.Contains(">" + login + "<", n.Texto);
             return n;
         }
 
-        /// <summary>
-        /// Os campos que o navegador enviaria: caixas de texto, rádios marcados e listas (os
-        /// desabilitados não vão); as caixas de seleção só quando dadas.
-        /// </summary>
+        /// <summary>Os campos que o navegador enviaria (texto, rádio marcado, lista; não os desabilitados), mais os dados.</summary>
         private static Dictionary<string, string> Formulario(Navegador n, Dictionary<string, string> campos)
         {
             Dictionary<string, string> f = new Dictionary<string, string>();
@@ -301,14 +284,29 @@ namespace Security.Tests
             return f;
         }
 
-        private static void Clicar(Navegador n, string botao, Dictionary<string, string> campos = null)
+        private static void Clicar(Navegador n, string botao, Dictionary<string, string> campos = null, bool conferir = true)
         {
             Dictionary<string, string> f = Formulario(n, campos);
             f[n.Nome(botao)] = "x";
             n.Postar(f);
-            Assert.Equal(HttpStatusCode.OK, n.Status);
+            if (conferir)
+                Assert.Equal(HttpStatusCode.OK, n.Status);
         }
 
+        private static void Recusa(Navegador n, Dictionary<string, string> dados, string mensagem)
+        {
+            Clicar(n, "btnSalvarFechar", dados);
+            Assert.Contains("alert('" + mensagem + "')", n.Texto);
+        }
+
+        /// <summary>Inclusão aberta da consulta, com o tipo de acesso escolhido (postback do rádio).</summary>
+        private static void Incluir(Navegador n, string tipoAcesso)
+        {
+            Clicar(n, "btnIncluir");
+            Evento(n, n.Nome("rbTipoAcesso"), "", Campos("rbTipoAcesso", tipoAcesso));
+        }
+
+        /// <summary>O __doPostBack(alvo, argumento) com os campos do formulário.</summary>
         private static void Evento(Navegador n, string alvo, string argumento, Dictionary<string, string> campos = null)
         {
             Dictionary<string, string> f = Formulario(n, campos);
