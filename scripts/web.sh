@@ -59,8 +59,9 @@ CONF
 parar() {
     for p in nginx fastcgi; do
         if vivo $p; then
-            kill "$(cat "$WEB/$p.pid")" 2>/dev/null
-            pkill -P "$(cat "$WEB/$p.pid")" 2>/dev/null
+            pid=$(cat "$WEB/$p.pid")
+            pkill -P "$pid" 2>/dev/null
+            kill "$pid" 2>/dev/null
         fi
         rm -f "$WEB/$p.pid"
     done
