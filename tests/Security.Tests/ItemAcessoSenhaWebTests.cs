@@ -206,7 +206,7 @@ namespace Security.Tests
         /// <summary>Clica no botão postando os campos habilitados, como o navegador.</summary>
         private static void Clicar(Navegador nav, string botao, IDictionary<string, string> campos = null)
         {
-            Dictionary<string, string> todos = Visiveis(nav);
+            Dictionary<string, string> todos = nav.CamposVisiveis();
             todos[nav.Nome(botao)] = botao;
             foreach (var campo in campos ?? new Dictionary<string, string>())
                 todos[campo.Key] = campo.Value;
@@ -216,25 +216,10 @@ namespace Security.Tests
         /// <summary>Escolhe o valor numa lista com AutoPostBack.</summary>
         private static void Mudar(Navegador nav, string lista, string valor)
         {
-            Dictionary<string, string> todos = Visiveis(nav);
+            Dictionary<string, string> todos = nav.CamposVisiveis();
             todos[nav.Nome(lista)] = valor;
             todos["__EVENTTARGET"] = nav.Nome(lista);
             nav.Postar(todos);
-        }
-
-        /// <summary>Caixas de texto, listas e opções marcadas que não estão desabilitadas.</summary>
-        private static Dictionary<string, string> Visiveis(Navegador nav)
-        {
-            Dictionary<string, string> campos = new Dictionary<string, string>();
-            Func<string, string, string> atributo = (tag, nome) => System.Net.WebUtility.HtmlDecode(Regex.Match(tag, "\\b" + nome + "=\"([^\"]*)\"").Groups[1].Value);
-            foreach (Match m in Regex.Matches(nav.Html, "<input[^>]*type=\"(text|radio|checkbox)\"[^>]*>"))
-                if (!m.Value.Contains("disabled") && (m.Groups[1].Value == "text" || m.Value.Contains("checked")))
-                    campos[atributo(m.Value, "name")] = atributo(m.Value, "value");
-            foreach (Match m in Regex.Matches(nav.Html, "(<select[^>]*>)(.*?)</select>", RegexOptions.Singleline))
-                if (!m.Groups[1].Value.Contains("disabled"))
-                    campos[atributo(m.Value, "name")] = atributo((Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>") is Match o && o.Success
-                                                                  ? o : Regex.Match(m.Groups[2].Value, "<option[^>]*>")).Value, "value");
-            return campos;
         }
 
         private static string NovoLogin()

@@ -99,6 +99,26 @@ namespace Security.Tests
             return m.Groups[1].Value;
         }
 
+        /// <summary>
+        /// Os campos que o navegador enviaria além dos ocultos: caixas de texto, opções marcadas e a
+        /// opção escolhida de cada lista, menos os desabilitados.
+        /// </summary>
+        public Dictionary<string, string> CamposVisiveis()
+        {
+            Dictionary<string, string> campos = new Dictionary<string, string>();
+            Func<string, string, string> atributo = (tag, nome) => WebUtility.HtmlDecode(Regex.Match(tag, "\\b" + nome + "=\"([^\"]*)\"").Groups[1].Value);
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"(text|radio|checkbox)\"[^>]*>"))
+                if (!m.Value.Contains("disabled") && (m.Groups[1].Value == "text" || m.Value.Contains("checked")))
+                    campos[atributo(m.Value, "name")] = atributo(m.Value, "value");
+            foreach (Match m in Regex.Matches(Html, "(<select[^>]*>)(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match opcao = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
+                if (!m.Groups[1].Value.Contains("disabled"))
+                    campos[atributo(m.Groups[1].Value, "name")] = atributo((opcao.Success ? opcao : Regex.Match(m.Groups[2].Value, "<option[^>]*>")).Value, "value");
+            }
+            return campos;
+        }
+
         private Dictionary<string, string> CamposDoFormulario()
         {
             Dictionary<string, string> campos = new Dictionary<string, string>();

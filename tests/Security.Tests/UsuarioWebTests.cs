@@ -132,7 +132,9 @@ namespace Security.Tests
             Evento(n, n.Nome("ddlEmpresa"), "", Campos("ddlEmpresa", "1"));
             Clicar(n, "btnAdd", Campos("ddlDepartamento", dep.ToString()));
             Evento(n, n.Nome("grdItem"), "E" + Linha(n, ">ADMINISTRACAO<"));
-            Evento(n, n.Nome("grdItem"), "U");   // caixa "Ativo" desmarcada
+            // caixa "Ativo" desmarcada: o navegador não a envia
+            string ativo = Regex.Match(n.Html, "type=\"checkbox\" name=\"([^\"]*grdItem\\$E\\d+)\"").Groups[1].Value;
+            Evento(n, n.Nome("grdItem"), "U", Campos(ativo, null));
             Clicar(n, "btnSalvarFechar");
             Assert.Equal(0m, Numero("SELECT SITUACAO FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ? AND IDDEPARTAMENTO = 1", id));
             Assert.Equal(1m, Numero("SELECT SITUACAO FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ? AND IDDEPARTAMENTO = ?", id, dep));
@@ -259,28 +261,15 @@ namespace Security.Tests
             return n;
         }
 
-        /// <summary>Os campos que o navegador enviaria (texto, rádio marcado, lista; não os desabilitados), mais os dados.</summary>
+        /// <summary>Os campos que o navegador enviaria, mais os dados.</summary>
         private static Dictionary<string, string> Formulario(Navegador n, Dictionary<string, string> campos)
         {
-            Dictionary<string, string> f = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(n.Html, "<input[^>]*>"))
-            {
-                string nome = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                string tipo = Regex.Match(m.Value, "type=\"([^\"]*)\"").Groups[1].Value;
-                if (m.Value.Contains("disabled") || (tipo != "text" && !(tipo == "radio" && m.Value.Contains("checked"))))
-                    continue;
-                f[nome] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
-            }
-            foreach (Match m in Regex.Matches(n.Html, "<select([^>]*)>(.*?)</select>", RegexOptions.Singleline))
-            {
-                Match opcao = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
-                if (!opcao.Success)
-                    opcao = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
-                if (!m.Groups[1].Value.Contains("disabled"))
-                    f[Regex.Match(m.Groups[1].Value, "name=\"([^\"]*)\"").Groups[1].Value] = WebUtility.HtmlDecode(opcao.Groups[1].Value);
-            }
+            Dictionary<string, string> f = n.CamposVisiveis();
             foreach (var campo in campos ?? new Dictionary<string, string>())
-                f[campo.Key.Contains("$") ? campo.Key : n.Nome(campo.Key)] = campo.Value;
+                if (campo.Value == null)
+                    f.Remove(campo.Key);
+                else
+                    f[campo.Key.Contains("$") ? campo.Key : n.Nome(campo.Key)] = campo.Value;
             return f;
         }
 
