@@ -26,7 +26,8 @@ namespace Utils.Classes
         {
             IgualA = 0, Igual = 0, _igual = 0,
             ComecaComOp = 1,
-            Contem = 2, Semelhante = 2, Qualquer = 2
+            Contem = 2, Semelhante = 2, Qualquer = 2,
+            MaiorIgual = 3, MenorIgual = 4
         }
         #endregion
 
@@ -105,6 +106,12 @@ namespace Utils.Classes
                     case DomTipoPesq.Contem:
                         condicoes.Add(campo.NomeCampo.Trim() + " LIKE ?");
                         valor = "%" + campo.ValorPesquisa + "%";
+                        break;
+                    case DomTipoPesq.MaiorIgual:
+                        condicoes.Add(campo.NomeCampo.Trim() + " >= ?");
+                        break;
+                    case DomTipoPesq.MenorIgual:
+                        condicoes.Add(campo.NomeCampo.Trim() + " <= ?");
                         break;
                     default:
                         condicoes.Add(campo.NomeCampo.Trim() + " = ?");

@@ -49,6 +49,12 @@ namespace Utils.Classes
             return GravarLinha(linha, acao, ExecutorOleDb(cnx, tran), "?");
         }
 
+        public static string Gravar(Control pagina, DataRow linha, AcoesPagina acao, OracleConnection cnx, OracleTransaction tran)
+        {
+            PreencherLinha(pagina, linha);
+            return GravarLinha(linha, acao, ExecutorOracle(cnx, tran), ":p");
+        }
+
         /// <summary>Grava numa conexão própria (sem transação externa).</summary>
         public static string Gravar(Control pagina, DataRow linha, AcoesPagina acao, string connectionString)
         {

@@ -1,6 +1,5 @@
-using DevExpress.Utils;
-using DevExpress.Web;
-using DevExpress.XtraPrinting;
+using DevExpress.Web.ASPxGridView;
+using DevExpress.Web.ASPxClasses;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -21,7 +20,7 @@ namespace Integrador.WebForms.ItgSolicitacao
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            ((Library.MasterPages.Consulta)Master).Titulo = "Consulta de Solicitações";
+            ((ControleAcesso.Library.MasterPages.Consulta)Master).Titulo = "Consulta de Solicitações";
             Utilitarios.AddEnterActionTextBox(this.txtCodigo, this.btnPesquisar);
             Utilitarios.AddEnterActionTextBox(this.txtDataInicial, this.btnPesquisar);
             Utilitarios.AddEnterActionTextBox(this.txtDataFinal, this.btnPesquisar);
@@ -37,7 +36,7 @@ namespace Integrador.WebForms.ItgSolicitacao
             // Runs only on the first load, because the dropdown items persist through view state
             // and adding them again on a postback would duplicate them.
             this.CarregaLayout();
-            Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)Classes.SessionsRep.GetSession(this.Page, Classes.Sessoes.Menu));
+            Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)ControleAcesso.Classes.SessionsRep.GetSession(this.Page, ControleAcesso.Classes.Sessoes.Menu));
 
             // The stored result is reset when the page is opened for a new search, so rows from an
             // earlier visit do not reappear.
@@ -291,6 +290,10 @@ namespace Integrador.WebForms.ItgSolicitacao
                 else if (drSelecionada.IDLAYOUT == 7)
                 {
                     Lib.PopUpModalDX.CriarPopupModal(this.popUp, 550, 800, true, true, PopupVerticalAlign.WindowCenter, "Detalhe", Utilitarios.Redirecionar("/WebForms/PopUp/PopUpDetalheSolicitacaoDet7.aspx", AcoesPagina.Consultar, "Id", drSelecionada.IDSOLICITACAO.ToString()));
+                }
+                else if (drSelecionada.IDLAYOUT == 8)
+                {
+                    Lib.PopUpModalDX.CriarPopupModal(this.popUp, 550, 800, true, true, PopupVerticalAlign.WindowCenter, "Detalhe", Utilitarios.Redirecionar("/WebForms/PopUp/PopUpDetalheSolicitacaoDet8.aspx", AcoesPagina.Consultar, "Id", drSelecionada.IDSOLICITACAO.ToString()));
                 }
             }
             catch (Exception ex)

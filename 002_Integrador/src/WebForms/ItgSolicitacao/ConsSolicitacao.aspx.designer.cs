@@ -26,16 +26,16 @@ namespace Integrador.WebForms.ItgSolicitacao
 
         protected global::System.Web.UI.WebControls.RadioButtonList rbSituacao;
 
-        protected global::DevExpress.Web.ASPxButton btnPesquisar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnPesquisar;
 
-        protected global::DevExpress.Web.ASPxGridView grdConsulta;
+        protected global::DevExpress.Web.ASPxGridView.ASPxGridView grdConsulta;
 
-        protected global::DevExpress.Web.ASPxPopupControl popUp;
+        protected global::DevExpress.Web.ASPxPopupControl.ASPxPopupControl popUp;
 
-        protected global::DevExpress.Web.ASPxButton btnAtualizar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnAtualizar;
 
-        protected global::DevExpress.Web.ASPxButton btnDetalhe;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnDetalhe;
 
-        protected global::DevExpress.Web.ASPxButton btnCancelar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnCancelar;
     }
 }

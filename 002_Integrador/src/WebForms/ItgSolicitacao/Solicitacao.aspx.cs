@@ -34,8 +34,8 @@ namespace Integrador.WebForms.ItgSolicitacao
             // required flags are set again.
             if (!IsPostBack)
             {
-                ((Library.MasterPages.Cadastro)this.Master).Titulo = "Enviar Solicitações";
-                Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)Classes.SessionsRep.GetSession(this.Page, Classes.Sessoes.Menu));
+                ((ControleAcesso.Library.MasterPages.Cadastro)this.Master).Titulo = "Enviar Solicitações";
+                Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)ControleAcesso.Classes.SessionsRep.GetSession(this.Page, ControleAcesso.Classes.Sessoes.Menu));
                 this.PreparaSolicitacao();
             }
             else

@@ -22,6 +22,6 @@ namespace Integrador.WebForms.ItgSolicitacao
 
         protected global::Utils.Controls.DropDownListUtils ddlCaixaColeta;
 
-        protected global::DevExpress.Web.ASPxButton btnEnviar;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnEnviar;
     }
 }

@@ -1,13 +1,12 @@
 using System;
-using DevExpress.Web;
+using DevExpress.Web.ASPxEditors;
+using DevExpress.Web.ASPxGridView;
 using System.IO;
 using Utils.Classes;
-using Integrador.Library.MasterPages;
 using Integrador.Classes.ItgSolicitacaoDet8;
 using System.Configuration;
 using Integrador.Classes.ItgSolicitacao;
 using System.Web.UI;
-using DevExpress.XtraPrinting;
 
 namespace Integrador.WebForms.PopUp
 {
@@ -43,7 +42,7 @@ namespace Integrador.WebForms.PopUp
             {
                 if (!IsPostBack)
                 {
-                    ((Integrador.Library.MasterPages.PopUp)Master).Titulo = "Detalhe da Solicitação";
+                    ((ControleAcesso.Library.MasterPages.PopUp)Master).Titulo = "Detalhe da Solicitação";
 
                     codigo = decimal.Parse(Request.QueryString["Id"]);
                     PreparaForm();
