@@ -163,7 +163,9 @@ CREATE TABLE PARAMETRO (
 );
 
 -- Integrador: solicitações, fila de processamento e caixas coleta
--- (colunas lidas e gravadas por WebForms/ItgSolicitacao/*.aspx.cs)
+-- (colunas lidas e gravadas por WebForms/ItgSolicitacao/*.aspx.cs e pelas classes ITGSOLICITACAO,
+-- ITGPROCESSAMENTO e ITGCAIXACOLETA; SITUACAO da solicitação: 0 cancelada, 1 enviada, 2 processando,
+-- 3 pronta, 4 erro)
 CREATE TABLE ITGSOLICITACAO (
     IDSOLICITACAO NUMBER(10) NOT NULL,
     IDLAYOUT      NUMBER(5),

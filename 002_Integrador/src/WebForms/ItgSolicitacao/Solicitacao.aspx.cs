@@ -188,7 +188,8 @@ namespace Integrador.WebForms.ItgSolicitacao
                     }
                     // The redirect comes after the using block, so the connection is already
                     // closed. The search page then opens showing the new request.
-                    Response.Redirect(Utilitarios.Redirecionar(Solicitacao.PaginaConsulta, AcoesPagina.Consultar, "Id", this.codigo));
+                    // Sem encerrar a resposta: sob o Mono (fastcgi) o ThreadAbort do fim da resposta atinge o pedido seguinte.
+                    Response.Redirect(Utilitarios.Redirecionar(Solicitacao.PaginaConsulta, AcoesPagina.Consultar, "Id", this.codigo), false);
 
                 }
                 else
