@@ -34,8 +34,8 @@ namespace Integrador.WebForms.ItgSolicitacao
             // required flags are set again.
             if (!IsPostBack)
             {
-                ((Library.MasterPages.Cadastro)this.Master).Titulo = "Enviar Solicitações";
-                Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)Classes.SessionsRep.GetSession(this.Page, Classes.Sessoes.Menu));
+                ((ControleAcesso.Library.MasterPages.Cadastro)this.Master).Titulo = "Enviar Solicitações";
+                Seguranca.ControlaAcesso(this.Page, (System.Data.DataTable)ControleAcesso.Classes.SessionsRep.GetSession(this.Page, ControleAcesso.Classes.Sessoes.Menu));
                 this.PreparaSolicitacao();
             }
             else
@@ -188,7 +188,8 @@ namespace Integrador.WebForms.ItgSolicitacao
                     }
                     // The redirect comes after the using block, so the connection is already
                     // closed. The search page then opens showing the new request.
-                    Response.Redirect(Utilitarios.Redirecionar(Solicitacao.PaginaConsulta, AcoesPagina.Consultar, "Id", this.codigo));
+                    // Sem encerrar a resposta: sob o Mono (fastcgi) o ThreadAbort do fim da resposta atinge o pedido seguinte.
+                    Response.Redirect(Utilitarios.Redirecionar(Solicitacao.PaginaConsulta, AcoesPagina.Consultar, "Id", this.codigo), false);
 
                 }
                 else
