@@ -170,7 +170,8 @@ namespace Utils.Classes
             return mensagem;
         }
 
-        static partial void PreencherLinha(Control pagina, DataRow linha)
+        /// <summary>Preenche a linha com os controles da página ligados às colunas.</summary>
+        private static void PreencherLinha(Control pagina, DataRow linha)
         {
             if (pagina == null)
                 return;

@@ -40,9 +40,6 @@ namespace Utils.Classes
 
         private static readonly Dictionary<string, Estrutura> _estruturas = new Dictionary<string, Estrutura>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>Preenche a linha com os controles da página ligados às colunas (parte web).</summary>
-        static partial void PreencherLinha(Control pagina, DataRow linha);
-
         public static string Gravar(Control pagina, DataRow linha, AcoesPagina acao, OleDbConnection cnx, OleDbTransaction tran)
         {
             PreencherLinha(pagina, linha);
@@ -145,7 +142,7 @@ namespace Utils.Classes
             List<object> valores = new List<object>();
             Func<string, object> valor = coluna => linha.Table.Columns.Contains(coluna) ? linha[coluna, versao] : DBNull.Value;
             // Cada chamada acrescenta o valor e devolve o seu marcador ('?' ou ':pN').
-            Func<object, string> parametro = v => { valores.Add(v); return marcador == "?" ? "?" : marcador + (valores.Count - 1); };
+            Func<object, string> parametro = v => { valores.Add(v); return Marcador(marcador, valores.Count - 1); };
             Func<string> filtroChave = () => string.Join(" AND ", estrutura.Chaves.Select(c => c + " = " +
                 parametro(linha.HasVersion(DataRowVersion.Original) ? linha[c, DataRowVersion.Original] : linha[c])).ToArray());
             List<string> colunas = estrutura.Colunas.Where(c => linha.Table.Columns.Contains(c)).ToList();
@@ -172,6 +169,12 @@ namespace Utils.Classes
             return estrutura.Chaves.Count > 0 ? Convert.ToString(valor(estrutura.Chaves[0])) : string.Empty;
         }
 
+        /// <summary>O marcador do parâmetro de índice dado: '?' (OleDb, posicional) ou ':pN' (Oracle).</summary>
+        private static string Marcador(string marcador, int indice)
+        {
+            return marcador == "?" ? "?" : marcador + indice;
+        }
+
         private static bool ChaveVazia(object chave)
         {
             decimal numero;
@@ -190,7 +193,7 @@ namespace Utils.Classes
                 estrutura = new Estrutura();
                 DataTable colunas = (DataTable)executar(
                     "SELECT COLUMN_NAME, COLUMN_KEY FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND UPPER(TABLE_NAME) = UPPER(" +
-                    (marcador == "?" ? "?" : marcador + "0") + ") ORDER BY ORDINAL_POSITION", new object[] { tabela }, Leitura);
+                    Marcador(marcador, 0) + ") ORDER BY ORDINAL_POSITION", new object[] { tabela }, Leitura);
                 foreach (DataRow coluna in colunas.Rows)
                 {
                     estrutura.Colunas.Add(coluna[0].ToString().ToUpper());

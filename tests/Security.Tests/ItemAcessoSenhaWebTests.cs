@@ -87,7 +87,7 @@ namespace Security.Tests
         {
             string login = NovoLogin();
             decimal id = CriarUsuario(login, 1, null, 1);
-            Navegador nav = Entrar(login, id, "S");
+            Navegador nav = Navegador.Autenticado("S", (int)id, login);
             nav.Abrir("/ControleAcesso/Default.aspx");
             Assert.EndsWith("/WebForms/Senha/ManutencaoSenha.aspx", nav.Url.AbsolutePath);
             Assert.Contains("value=\"" + login + "\"", nav.Html);
@@ -110,7 +110,7 @@ namespace Security.Tests
         {
             string login = NovoLogin();
             decimal id = CriarUsuario(login, 1, null, 0);
-            Navegador nav = Entrar(login, id, "N");
+            Navegador nav = Navegador.Autenticado("N", (int)id, login);
             nav.Abrir("/ControleAcesso/Default.aspx");
             nav.Abrir("/ControleAcesso/WebForms/Senha/ManutencaoSenha.aspx");
             Clicar(nav, "btnSalvarFechar", new Dictionary<string, string> { { nav.Nome("txtNovaSenha"), "nova123" }, { nav.Nome("txtConfere"), "nova124" } });
@@ -234,14 +234,6 @@ namespace Security.Tests
             Banco.Escalar("INSERT INTO USUARIO (IDUSUARIO, LOGIN, NOMECOMPLETO, SENHA, SITUACAO, ALTSENHAPRXLOGIN, TIPOACESSO, EMAIL) VALUES (?, ?, ?, ?, ?, ?, 1, ?)",
                           id, login, "TESTE " + login.ToUpper(), Md5("antiga"), situacao, alteraSenha, (object)email ?? DBNull.Value);
             return id;
-        }
-
-        private static Navegador Entrar(string login, decimal id, string alteraSenha)
-        {
-            Navegador nav = new Navegador();
-            nav.DefinirCookie(".SECURITYAUTH", Emissor.Emitir(login, "idModulo=ControleAcesso&idUsuario=" + id + "&NomeCompleto=TESTE&AlteraSenha=" + alteraSenha +
-                                                                     "&idEmpresa=1&nomeEmpresa=EMPRESA PADRAO&dataHoraLogon=" + DateTime.Now));
-            return nav;
         }
 
         private static string Md5(string texto)
