@@ -74,6 +74,25 @@ namespace Security.Tests
             Assert.Contains("href=\"" + PaginaConsulta + "\"", navegador.Html);
             Assert.DoesNotContain("ConsEmpresa.aspx", navegador.Html);
 
+            // A consulta mostra o mesmo menu, e cada link dele abre a sua página.
+            navegador.Abrir(PaginaConsulta);
+            List<string> links = Regex.Matches(navegador.Html, "<a href=\"(/[^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(new[] { PaginaSolicitacao, PaginaConsulta, "/ControleAcesso/Default.aspx", "/ControleAcesso/Login/Login.aspx" }, links);
+            foreach (string link in links)
+            {
+                navegador.Abrir(link);
+                Assert.Equal(System.Net.HttpStatusCode.OK, navegador.Status);
+                Assert.Equal(link, navegador.Url.AbsolutePath);
+            }
+
+            // Outro usuário (sem itens do IT) no mesmo navegador tem o próprio menu, e a consulta o recusa.
+            navegador.DefinirCookie(".SECURITYAUTH", Navegador.Autenticado("N", 2, "inativo").Cookie(".SECURITYAUTH"));
+            navegador.Abrir("/Integrador/");
+            Assert.DoesNotContain(PaginaSolicitacao, navegador.Html);
+            navegador.Abrir(PaginaConsulta);
+            Assert.Equal("/Integrador/Default.aspx", navegador.Url.AbsolutePath);
+            Assert.Contains("alert('Acesso negado à página.');", navegador.Texto);
+
             Navegador anonimo = new Navegador();
             anonimo.Abrir("/Integrador/");
             Assert.EndsWith("/ControleAcesso/Login/Login.aspx", anonimo.Url.AbsolutePath);

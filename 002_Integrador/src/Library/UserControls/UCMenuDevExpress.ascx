@@ -1,2 +1,2 @@
-<%@ Control Language="C#" AutoEventWireup="true" Inherits="ControleAcesso.Library.UserControls.UCMenuDevExpress" %>
-<dx:ASPxMenu ID="ASPxMenu1" runat="server" OnItemClick="ASPxMenu1_ItemClick" />
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="Integrador.Library.UserControls.UCMenuDevExpress" %>
+<dx:ASPxMenu ID="ASPxMenu1" runat="server" />
