@@ -32,6 +32,7 @@ http {
     scgi_temp_path $WEB/tmp/scgi;
     server {
         listen 127.0.0.1:$WEB_PORT;
+        charset utf-8;
         root $ROOT;
         location ~ ^/(ControleAcesso|Integrador)$ { return 302 /\$1/; }
         location ~ ^/(ControleAcesso|Integrador)/$ { rewrite ^(.*)/$ \$1/Default.aspx last; }

@@ -12,15 +12,14 @@ namespace Utils.Classes
     {
         public const string PaginaSessaoExpirada = "~/WebForms/PopUp/SessaoExpirada.aspx";
 
-        /// <summary>Sem usuário na sessão, a página não abre: vai para o aviso de sessão expirada.</summary>
+        /// <summary>
+        /// Sem usuário na sessão, a página não abre: vai para o aviso de sessão expirada, e a
+        /// resposta termina ali (nenhum código da página ou da master roda depois).
+        /// </summary>
         protected override void OnLoad(EventArgs e)
         {
             if (SessionsRep.GetSession(this, Sessoes.IdUsuario_Logado) == null)
-            {
-                Response.Redirect(PaginaSessaoExpirada, false);
-                Context.ApplicationInstance.CompleteRequest();
-                return;
-            }
+                Response.Redirect(PaginaSessaoExpirada);
             base.OnLoad(e);
         }
 

@@ -23,6 +23,7 @@ namespace Security.Tests
         public string Texto { get; private set; }
         public Uri Url { get; private set; }
         public HttpStatusCode Status { get; private set; }
+        public string TipoConteudo { get; private set; }
 
         public Navegador()
         {
@@ -133,6 +134,7 @@ namespace Security.Tests
         private string Responder(HttpResponseMessage resposta)
         {
             Status = resposta.StatusCode;
+            TipoConteudo = Convert.ToString(resposta.Content.Headers.ContentType);
             Url = resposta.RequestMessage.RequestUri;
             Html = resposta.Content.ReadAsStringAsync().Result;
             Texto = WebUtility.HtmlDecode(Html);

@@ -12,6 +12,7 @@ namespace Security.Tests
         {
             Navegador navegador = new Navegador();
             navegador.Abrir("/ControleAcesso/Login/Login.aspx");
+            Assert.Equal("text/html; charset=utf-8", navegador.TipoConteudo);
             navegador.ClicarImagem("btnLogar", new Dictionary<string, string> { { "txtUsuario", "admin" }, { "txtSenha", "admin" } });
 
             Assert.Contains("A LICENÇA DE USO DO SISTEMA EXPIROU", navegador.Texto);
@@ -62,6 +63,15 @@ namespace Security.Tests
             Navegador trocarSenha = Navegador.Autenticado("S");
             trocarSenha.Abrir("/ControleAcesso/Default.aspx");
             Assert.EndsWith("/ControleAcesso/WebForms/Senha/ManutencaoSenha.aspx", trocarSenha.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void Lista_ComTicketESemSessao_VaiAoAvisoDeSessaoExpirada()
+        {
+            Navegador navegador = Navegador.Autenticado();
+            navegador.Abrir("/ControleAcesso/WebForms/Empresa/ConsEmpresa.aspx");
+            Assert.Equal(HttpStatusCode.OK, navegador.Status);
+            Assert.Equal("/ControleAcesso/WebForms/PopUp/SessaoExpirada.aspx", navegador.Url.AbsolutePath);
         }
 
         [Fact]

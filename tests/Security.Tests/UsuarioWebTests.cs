@@ -183,6 +183,12 @@ namespace Security.Tests
             Clicar(n, "btnAltSenha", null, false);   // a página de senha é de outra tela: só o destino
             Assert.Equal("/ControleAcesso/WebForms/Senha/ManutencaoSenha.aspx", n.Url.AbsolutePath);
             Assert.Equal("?Acao=2&IdUsuario=" + id + "&NomeUsuario=USUARIO+" + login.ToUpper(), n.Url.Query);
+
+            // Salva a senha nova e volta à lista com a pesquisa refeita e o aviso.
+            Clicar(n, "btnSalvarFechar", Campos("txtNovaSenha", "nova123", "txtConfere", "nova123"));
+            Assert.Equal("/ControleAcesso/WebForms/Usuario/ConsUsuario.aspx", n.Url.AbsolutePath);
+            Assert.Contains(">" + login + "<", n.Texto);
+            Assert.Contains("alert('Senha Alterada com Sucesso!')", n.Texto);
         }
 
         #endregion

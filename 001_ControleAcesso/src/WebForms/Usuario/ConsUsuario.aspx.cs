@@ -196,7 +196,8 @@ namespace ControleAcesso.WebForms.Usuario
             if (grdConsulta.FocusedRowIndex != -1)
             {
                 // The password page receives "IdUsuario" and "NomeUsuario" rather than "Id";
-                // unlike the other actions, the filters are not saved here.
+                // like the other actions, the filters are saved for the return to the list.
+                GuardaFiltros();
                 Response.Redirect(Utils.Classes.Utilitarios.Redirecionar(PaginaAlterarSenha, AcoesPagina.Alterar, "IdUsuario", grdConsulta.GetDataRow(grdConsulta.FocusedRowIndex)[KeyField].ToString(), "NomeUsuario", grdConsulta.GetDataRow(grdConsulta.FocusedRowIndex)["NOMECOMPLETO"].ToString()));
             }
             else
