@@ -42,11 +42,6 @@ namespace Stubs.Data
             Mysql.Open();
         }
 
-        public void Close()
-        {
-            if (Mysql != null) Mysql.Close();
-        }
-
         public void Dispose()
         {
             if (Mysql != null) Mysql.Dispose();
@@ -63,12 +58,10 @@ namespace Stubs.Data
 
     public abstract class TransacaoBase : IDisposable
     {
-        internal readonly ConexaoBase ConexaoInterna;
         internal readonly MySqlTransaction Mysql;
 
         protected TransacaoBase(ConexaoBase conexao)
         {
-            ConexaoInterna = conexao;
             Mysql = conexao.Aberta().BeginTransaction();
         }
 
@@ -98,11 +91,6 @@ namespace Stubs.Data
             var p = new TParametro { ParameterName = parameterName, Value = value };
             itens.Add(p);
             return p;
-        }
-
-        public TParametro Add(string parameterName, object value)
-        {
-            return AddWithValue(parameterName, value);
         }
 
         public IEnumerator<TParametro> GetEnumerator() { return itens.GetEnumerator(); }

@@ -6,13 +6,11 @@ namespace System.Data.OleDb
 {
     public enum OleDbType
     {
-        BigInt = 20, Boolean = 11, Char = 129, Date = 7, DBDate = 133, DBTimeStamp = 135, Decimal = 14,
-        Double = 5, Integer = 3, Numeric = 131, SmallInt = 2, VarChar = 200, VarWChar = 202, WChar = 130,
+        Char = 129,
     }
 
     public sealed class OleDbConnection : ConexaoBase
     {
-        public OleDbConnection() : base("") { }
         public OleDbConnection(string connectionString) : base(connectionString) { }
 
         public OleDbTransaction BeginTransaction() { return new OleDbTransaction(this); }
@@ -21,8 +19,6 @@ namespace System.Data.OleDb
     public sealed class OleDbTransaction : TransacaoBase
     {
         internal OleDbTransaction(OleDbConnection connection) : base(connection) { }
-
-        public OleDbConnection Connection { get { return (OleDbConnection)ConexaoInterna; } }
     }
 
     public sealed class OleDbParameter : ParametroBase { }

@@ -6,12 +6,11 @@ namespace System.Data.OracleClient
 {
     public enum OracleType
     {
-        Char = 3, DateTime = 6, Number = 13, Timestamp = 18, VarChar = 22, Int32 = 28, Double = 30,
+        Char = 3,
     }
 
     public sealed class OracleConnection : ConexaoBase
     {
-        public OracleConnection() : base("") { }
         public OracleConnection(string connectionString) : base(connectionString) { }
 
         public OracleTransaction BeginTransaction() { return new OracleTransaction(this); }
@@ -20,8 +19,6 @@ namespace System.Data.OracleClient
     public sealed class OracleTransaction : TransacaoBase
     {
         internal OracleTransaction(OracleConnection connection) : base(connection) { }
-
-        public OracleConnection Connection { get { return (OracleConnection)ConexaoInterna; } }
     }
 
     public sealed class OracleParameter : ParametroBase { }
@@ -31,7 +28,6 @@ namespace System.Data.OracleClient
     public sealed class OracleCommand : ComandoBase<OracleConnection, OracleTransaction, OracleParameterCollection>
     {
         public OracleCommand() : base(null, null, null) { }
-        public OracleCommand(string cmdText, OracleConnection connection) : base(cmdText, connection, null) { }
         public OracleCommand(string cmdText, OracleConnection connection, OracleTransaction transaction)
             : base(cmdText, connection, transaction) { }
     }

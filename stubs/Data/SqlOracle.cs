@@ -12,13 +12,11 @@ namespace Stubs.Data
     {
         /// <summary>
         /// "Provider=OraOLEDB.Oracle;Data Source=host:porta/banco;User Id=u;Password=s" (Provider ignorado,
-        /// porta padrão 3306) vira a string do MySqlConnector. Uma string já no formato MySQL (Server=...) passa direto.
+        /// porta padrão 3306) vira a string do MySqlConnector.
         /// </summary>
         public static string ConverterConexao(string oracle)
         {
             var origem = new DbConnectionStringBuilder { ConnectionString = oracle ?? "" };
-            if (origem.ContainsKey("Server"))
-                return new MySqlConnectionStringBuilder(oracle).ConnectionString;
 
             var mysql = new MySqlConnectionStringBuilder
             {

@@ -24,12 +24,6 @@ namespace DevExpress.Web.ASPxEditors
             set { ViewState["CausesValidation"] = value; }
         }
 
-        public string ValidationGroup
-        {
-            get { return (string)ViewState["ValidationGroup"] ?? ""; }
-            set { ViewState["ValidationGroup"] = value; }
-        }
-
         public event EventHandler Click
         {
             add { Events.AddHandler(EventoClick, value); }
@@ -48,7 +42,7 @@ namespace DevExpress.Web.ASPxEditors
             if (!IsEnabled)
                 return;
             if (CausesValidation && Page != null)
-                Page.Validate(ValidationGroup);
+                Page.Validate();
             OnClick(EventArgs.Empty);
         }
 

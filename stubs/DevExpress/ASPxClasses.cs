@@ -1,12 +1,10 @@
 // Substituto (stand-in) das classes comuns DevExpress.Web.ASPxClasses (layout antigo):
-// ContentControl (contêiner de conteúdo das abas, painéis e popups), os alinhamentos do popup e
+// ContentControl (contêiner de conteúdo das abas, painéis e popups), o alinhamento vertical do popup e
 // utilitários internos do substituto (leitura das linhas ligadas, guarda dos dados na sessão,
 // script de postback).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.Web;
@@ -15,8 +13,6 @@ using System.Web.UI;
 namespace DevExpress.Web.ASPxClasses
 {
     public enum PopupVerticalAlign { NotSet, Above, TopSides, Middle, WindowCenter, BottomSides, Below }
-
-    public enum PopupHorizontalAlign { NotSet, LeftSides, Center, WindowCenter, RightSides, OutsideLeft, OutsideRight }
 
     /// <summary>Contêiner dos controles declarados numa aba, painel ou popup; desenha só os filhos.</summary>
     public class ContentControl : Control
@@ -62,41 +58,27 @@ namespace DevExpress.Web.Internal
     /// <summary>Utilitários internos do substituto.</summary>
     internal static class DxUtil
     {
-        /// <summary>As linhas (DataRow) ou objetos de uma fonte de dados, na ordem visível.</summary>
+        /// <summary>As linhas (DataRow) de uma fonte de dados (DataTable), na ordem visível.</summary>
         public static object[] Extrair(object fonte)
         {
             List<object> itens = new List<object>();
-            if (fonte == null)
+            DataTable tabela = fonte as DataTable;
+            if (tabela == null)
                 return itens.ToArray();
-            if (fonte is DataSet)
-                fonte = ((DataSet)fonte).Tables.Count > 0 ? ((DataSet)fonte).Tables[0] : null;
-            if (fonte is DataTable)
-                fonte = ((DataTable)fonte).DefaultView;
-            if (fonte is IListSource)
-                fonte = ((IListSource)fonte).GetList();
-            IEnumerable lista = fonte as IEnumerable;
-            if (lista == null)
-                return itens.ToArray();
-            foreach (object item in lista)
-                itens.Add(item is DataRowView ? ((DataRowView)item).Row : item);
+            foreach (DataRowView item in tabela.DefaultView)
+                itens.Add(item.Row);
             return itens.ToArray();
         }
 
-        /// <summary>O valor de um campo de uma linha (DataRow) ou objeto.</summary>
+        /// <summary>O valor de um campo de uma linha (DataRow).</summary>
         public static object Valor(object item, string campo)
         {
-            if (item == null || string.IsNullOrEmpty(campo))
-                return null;
             DataRow linha = item as DataRow;
-            if (linha != null)
-            {
-                if (!linha.Table.Columns.Contains(campo))
-                    return null;
-                if (linha.RowState == DataRowState.Deleted)
-                    return linha[campo, DataRowVersion.Original];
-                return linha[campo];
-            }
-            return DataBinder.Eval(item, campo);
+            if (linha == null || string.IsNullOrEmpty(campo) || !linha.Table.Columns.Contains(campo))
+                return null;
+            if (linha.RowState == DataRowState.Deleted)
+                return linha[campo, DataRowVersion.Original];
+            return linha[campo];
         }
 
         /// <summary>Texto de exibição de um valor (nulo vira vazio).</summary>

@@ -19,8 +19,6 @@ using DevExpress.Web.Internal;
 
 namespace DevExpress.Web.ASPxGridView
 {
-    public enum ColumnCommandButtonType { Edit, Update, Cancel, SelectCheckbox }
-
     /// <summary>Coluna da grade (não é controle; declarada em &lt;Columns&gt;).</summary>
     [ParseChildren(true)]
     public abstract class GridViewColumn
@@ -174,43 +172,36 @@ namespace DevExpress.Web.ASPxGridView
 
     public class ASPxGridViewColumnDisplayTextEventArgs : EventArgs
     {
-        private readonly object _item;
-        internal ASPxGridViewColumnDisplayTextEventArgs(GridViewDataColumn coluna, int indice, object item, object valor, string texto)
+        internal ASPxGridViewColumnDisplayTextEventArgs(GridViewDataColumn coluna, object valor, string texto)
         {
-            Column = coluna; VisibleIndex = indice; _item = item; Value = valor; DisplayText = texto;
+            Column = coluna; Value = valor; DisplayText = texto;
         }
         public GridViewDataColumn Column { get; private set; }
-        public int VisibleIndex { get; private set; }
         public object Value { get; private set; }
         /// <summary>Texto exibido (é escrito codificado em HTML).</summary>
         public string DisplayText { get; set; }
-        public object GetFieldValue(string fieldName) { return DxUtil.Valor(_item, fieldName); }
     }
 
     public class ASPxGridViewTableDataCellEventArgs : EventArgs
     {
         private readonly object _item;
-        internal ASPxGridViewTableDataCellEventArgs(GridViewDataColumn coluna, int indice, object item, object valor, object chave, TableCell celula)
+        internal ASPxGridViewTableDataCellEventArgs(GridViewDataColumn coluna, object item, object valor, TableCell celula)
         {
-            DataColumn = coluna; VisibleIndex = indice; _item = item; CellValue = valor; KeyValue = chave; Cell = celula;
+            DataColumn = coluna; _item = item; CellValue = valor; Cell = celula;
         }
         public GridViewDataColumn DataColumn { get; private set; }
-        public int VisibleIndex { get; private set; }
         public object CellValue { get; private set; }
-        public object KeyValue { get; private set; }
         public TableCell Cell { get; private set; }
         public object GetValue(string fieldName) { return DxUtil.Valor(_item, fieldName); }
     }
 
     public class ASPxGridViewCommandButtonEventArgs : EventArgs
     {
-        internal ASPxGridViewCommandButtonEventArgs(GridViewCommandColumn coluna, ColumnCommandButtonType tipo, int indice, string texto)
+        internal ASPxGridViewCommandButtonEventArgs(GridViewCommandColumn coluna, string texto)
         {
-            Column = coluna; ButtonType = tipo; VisibleIndex = indice; Text = texto; Visible = true; Enabled = true;
+            Column = coluna; Text = texto; Visible = true; Enabled = true;
         }
         public GridViewCommandColumn Column { get; private set; }
-        public ColumnCommandButtonType ButtonType { get; private set; }
-        public int VisibleIndex { get; private set; }
         public string Text { get; set; }
         public bool Visible { get; set; }
         public bool Enabled { get; set; }
@@ -234,7 +225,7 @@ namespace DevExpress.Web.ASPxGridView
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public GridViewColumnCollection Columns { get { return _columns; } }
 
-        /// <summary>DataTable, DataView, DataSet (1ª tabela) ou lista de objetos; lido no DataBind.</summary>
+        /// <summary>DataTable; lido no DataBind.</summary>
         [Browsable(false)]
         public object DataSource { get; set; }
 
@@ -365,16 +356,6 @@ namespace DevExpress.Web.ASPxGridView
             return valores;
         }
 
-        /// <summary>Índice visível da linha com essa chave, ou -1.</summary>
-        public int FindVisibleIndexByKeyValue(object keyValue)
-        {
-            string k = DxUtil.Chave(keyValue);
-            for (int i = 0; i < VisibleRowCount; i++)
-                if (ChaveLinha(i) == k)
-                    return i;
-            return -1;
-        }
-
         public void StartEdit(int visibleIndex)
         {
             ViewState["EditingRowVisibleIndex"] = visibleIndex;
@@ -453,7 +434,6 @@ namespace DevExpress.Web.ASPxGridView
                 if (col == null || !Editavel(col))
                     continue;
                 string texto = col.LeEditor(form, UniqueID + "$E" + c);
-                e.OldValues[col.FieldName] = DxUtil.Valor(item, col.FieldName);
                 e.NewValues[col.FieldName] = Converte(item, col.FieldName, texto);
             }
             ASPxDataUpdatingEventHandler h = (ASPxDataUpdatingEventHandler)Events[EventoRowUpdating];
@@ -504,10 +484,6 @@ namespace DevExpress.Web.ASPxGridView
             foreach (GridViewColumn c in _columns)
                 if (c.Visible)
                     cols.Add(c);
-            // Sem colunas declaradas: uma coluna de texto por coluna da tabela.
-            if (_columns.Count == 0 && VisibleRowCount > 0 && Itens[0] is DataRow)
-                foreach (DataColumn dc in ((DataRow)Itens[0]).Table.Columns)
-                    cols.Add(new GridViewDataTextColumn { FieldName = dc.ColumnName, Caption = dc.ColumnName });
             return cols;
         }
 
@@ -560,7 +536,7 @@ namespace DevExpress.Web.ASPxGridView
                     if (cmd != null)
                         DesenhaComandos(w, cmd, i, i == editando, marcadas);
                     else
-                        DesenhaCelula(w, (GridViewDataColumn)cols[c], _columns.IndexOf(cols[c]), i, item, i == editando);
+                        DesenhaCelula(w, (GridViewDataColumn)cols[c], _columns.IndexOf(cols[c]), item, i == editando);
                 }
                 w.RenderEndTag();
             }
@@ -576,7 +552,7 @@ namespace DevExpress.Web.ASPxGridView
             w.RenderEndTag();
         }
 
-        private void DesenhaCelula(HtmlTextWriter w, GridViewDataColumn col, int indiceColuna, int i, object item, bool editando)
+        private void DesenhaCelula(HtmlTextWriter w, GridViewDataColumn col, int indiceColuna, object item, bool editando)
         {
             object valor = DxUtil.Valor(item, col.FieldName);
             if (editando && indiceColuna >= 0 && Editavel(col))
@@ -591,7 +567,7 @@ namespace DevExpress.Web.ASPxGridView
             if (hTexto != null)
             {
                 string texto = DxUtil.Texto(valor, col.DisplayFormatString);
-                ASPxGridViewColumnDisplayTextEventArgs a = new ASPxGridViewColumnDisplayTextEventArgs(col, i, item, valor, texto);
+                ASPxGridViewColumnDisplayTextEventArgs a = new ASPxGridViewColumnDisplayTextEventArgs(col, valor, texto);
                 hTexto(this, a);
                 if (a.DisplayText != texto)
                     html = HttpUtility.HtmlEncode(a.DisplayText ?? "");
@@ -600,10 +576,7 @@ namespace DevExpress.Web.ASPxGridView
             td.Text = html;
             ASPxGridViewTableDataCellEventHandler hCelula = (ASPxGridViewTableDataCellEventHandler)Events[EventoCellPrepared];
             if (hCelula != null)
-            {
-                object chave = string.IsNullOrEmpty(KeyFieldName) ? null : GetRowValues(i, KeyFieldName.Split(';'));
-                hCelula(this, new ASPxGridViewTableDataCellEventArgs(col, i, item, valor, chave, td));
-            }
+                hCelula(this, new ASPxGridViewTableDataCellEventArgs(col, item, valor, td));
             td.RenderControl(w);
         }
 
@@ -611,7 +584,7 @@ namespace DevExpress.Web.ASPxGridView
         {
             w.AddStyleAttribute(HtmlTextWriterStyle.WhiteSpace, "nowrap");
             w.RenderBeginTag(HtmlTextWriterTag.Td);
-            if (cmd.ShowSelectCheckbox && Botao(cmd, ColumnCommandButtonType.SelectCheckbox, i, "") != null)
+            if (cmd.ShowSelectCheckbox && Botao(cmd, "") != null)
             {
                 string chave = ChaveLinha(i);
                 w.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
@@ -626,20 +599,20 @@ namespace DevExpress.Web.ASPxGridView
             {
                 if (editando)
                 {
-                    Link(w, Botao(cmd, ColumnCommandButtonType.Update, i, "Atualizar"), "U");
+                    Link(w, Botao(cmd, "Atualizar"), "U");
                     w.Write(" ");
-                    Link(w, Botao(cmd, ColumnCommandButtonType.Cancel, i, "Cancelar"), "C");
+                    Link(w, Botao(cmd, "Cancelar"), "C");
                 }
                 else
-                    Link(w, Botao(cmd, ColumnCommandButtonType.Edit, i, "Editar"), "E" + i.ToString(CultureInfo.InvariantCulture));
+                    Link(w, Botao(cmd, "Editar"), "E" + i.ToString(CultureInfo.InvariantCulture));
             }
             w.RenderEndTag();
         }
 
         /// <summary>Dispara CommandButtonInitialize; null quando o botão fica invisível.</summary>
-        private ASPxGridViewCommandButtonEventArgs Botao(GridViewCommandColumn cmd, ColumnCommandButtonType tipo, int i, string texto)
+        private ASPxGridViewCommandButtonEventArgs Botao(GridViewCommandColumn cmd, string texto)
         {
-            ASPxGridViewCommandButtonEventArgs a = new ASPxGridViewCommandButtonEventArgs(cmd, tipo, i, texto);
+            ASPxGridViewCommandButtonEventArgs a = new ASPxGridViewCommandButtonEventArgs(cmd, texto);
             ASPxGridViewCommandButtonEventHandler h = (ASPxGridViewCommandButtonEventHandler)Events[EventoCommandButton];
             if (h != null)
                 h(this, a);

@@ -1,8 +1,8 @@
 // Substituto (stand-in) do popup DevExpress ASPxPopupControl (layout antigo,
 // DevExpress.Web.ASPxPopupControl): uma div de posição fixa com título e um iframe do ContentUrl,
-// visível quando ShowOnPageLoad; sempre cria no navegador o objeto window[ClientInstanceName ou ID]
-// com Show(), Hide() e SetContentUrl(url), para que a página dentro do iframe possa chamar
-// window.parent.popUp.Hide(). A visibilidade do lado do cliente volta no postback (campo oculto).
+// visível quando ShowOnPageLoad; sempre cria no navegador o objeto window[ID] com Hide(), para que
+// a página dentro do iframe possa chamar window.parent.popUp.Hide(). A visibilidade do lado do
+// cliente volta no postback (campo oculto).
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -45,13 +45,6 @@ namespace DevExpress.Web.ASPxPopupControl
             set { ViewState["HeaderText"] = value; }
         }
 
-        /// <summary>Nome do objeto javascript (padrão: o ID do controle).</summary>
-        public string ClientInstanceName
-        {
-            get { return (string)ViewState["ClientInstanceName"] ?? ""; }
-            set { ViewState["ClientInstanceName"] = value; }
-        }
-
         public bool ShowOnPageLoad
         {
             get { object o = ViewState["ShowOnPageLoad"]; return o != null && (bool)o; }
@@ -62,12 +55,6 @@ namespace DevExpress.Web.ASPxPopupControl
         {
             get { object o = ViewState["PopupVerticalAlign"]; return o == null ? PopupVerticalAlign.NotSet : (PopupVerticalAlign)o; }
             set { ViewState["PopupVerticalAlign"] = value; }
-        }
-
-        public PopupHorizontalAlign PopupHorizontalAlign
-        {
-            get { object o = ViewState["PopupHorizontalAlign"]; return o == null ? PopupHorizontalAlign.NotSet : (PopupHorizontalAlign)o; }
-            set { ViewState["PopupHorizontalAlign"] = value; }
         }
 
         /// <summary>Com Modal, uma camada semitransparente cobre a página por trás do popup.</summary>
@@ -82,30 +69,6 @@ namespace DevExpress.Web.ASPxPopupControl
         {
             get { object o = ViewState["AllowDragging"]; return o != null && (bool)o; }
             set { ViewState["AllowDragging"] = value; }
-        }
-
-        /// <summary>Guardado apenas (o substituto não redimensiona).</summary>
-        public bool AllowResize
-        {
-            get { object o = ViewState["AllowResize"]; return o != null && (bool)o; }
-            set { ViewState["AllowResize"] = value; }
-        }
-
-        public bool ShowCloseButton
-        {
-            get { object o = ViewState["ShowCloseButton"]; return o == null || (bool)o; }
-            set { ViewState["ShowCloseButton"] = value; }
-        }
-
-        public bool ShowHeader
-        {
-            get { object o = ViewState["ShowHeader"]; return o == null || (bool)o; }
-            set { ViewState["ShowHeader"] = value; }
-        }
-
-        private string NomeCliente
-        {
-            get { return string.IsNullOrEmpty(ClientInstanceName) ? ID : ClientInstanceName; }
         }
 
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
@@ -126,18 +89,15 @@ namespace DevExpress.Web.ASPxPopupControl
             return u.IsEmpty ? padrao : u.ToString(CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Cria window[nome] com Show, Hide, SetContentUrl e IsVisible.</summary>
+        /// <summary>Cria window[ID] com Hide.</summary>
         private string ScriptCliente()
         {
-            string nome = DxUtil.Js(NomeCliente);
+            string nome = DxUtil.Js(ID);
             return "(function(){var d=document,id='" + DxUtil.Js(ClientID) + "';" +
                    "function el(s){return d.getElementById(id+s);}" +
                    "function vis(v){d.getElementById(id).style.display=v?'block':'none';var m=el('_M');if(m)m.style.display=v?'block':'none';el('_V').value=v?'1':'0';}" +
                    "window['" + nome + "']={" +
-                   "Show:function(){var f=el('_F'),u=el('_U').value;if(u&&!f.getAttribute('src'))f.src=u;vis(true);}," +
-                   "Hide:function(){vis(false);}," +
-                   "SetContentUrl:function(u){el('_U').value=u;var f=el('_F');f.style.display='block';f.src=u;}," +
-                   "IsVisible:function(){return d.getElementById(id).style.display!='none';}};})();";
+                   "Hide:function(){vis(false);}};})();";
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -169,14 +129,10 @@ namespace DevExpress.Web.ASPxPopupControl
                     ";z-index:10000;width:" + Css(Width, "400px") + ";background:#fff;border:1px solid #666\">");
             w.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + cid + "_V\" value=\"" + (mostrar ? "1" : "0") + "\" />");
             w.Write("<input type=\"hidden\" name=\"" + UniqueID + "$U\" id=\"" + cid + "_U\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(url) + "\" />");
-            if (ShowHeader)
-            {
-                w.Write("<div style=\"background:#ddd;padding:3px\">");
-                if (ShowCloseButton)
-                    w.Write("<a href=\"#\" style=\"float:right\" onclick=\"window['" + DxUtil.Js(NomeCliente) + "'].Hide();return false;\">X</a>");
-                w.WriteEncodedText(HeaderText);
-                w.Write("</div>");
-            }
+            w.Write("<div style=\"background:#ddd;padding:3px\">");
+            w.Write("<a href=\"#\" style=\"float:right\" onclick=\"window['" + DxUtil.Js(ID) + "'].Hide();return false;\">X</a>");
+            w.WriteEncodedText(HeaderText);
+            w.Write("</div>");
             w.Write("<iframe id=\"" + cid + "_F\" name=\"" + cid + "_F\" frameborder=\"0\" style=\"width:100%;height:" + altura +
                     ";border:0;display:" + (url.Length > 0 ? "block" : "none") + "\"");
             if (mostrar && url.Length > 0)

@@ -36,12 +36,6 @@ namespace DevExpress.Web.ASPxRoundPanel
             set { ViewState["HeaderText"] = value; }
         }
 
-        public bool ShowHeader
-        {
-            get { object o = ViewState["ShowHeader"]; return o == null || (bool)o; }
-            set { ViewState["ShowHeader"] = value; }
-        }
-
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             writer.AddStyleAttribute(HtmlTextWriterStyle.BorderStyle, "solid");
@@ -52,7 +46,7 @@ namespace DevExpress.Web.ASPxRoundPanel
 
         protected override void RenderContents(HtmlTextWriter w)
         {
-            if (ShowHeader && HeaderText.Length > 0)
+            if (HeaderText.Length > 0)
             {
                 w.AddStyleAttribute(HtmlTextWriterStyle.FontWeight, "bold");
                 w.RenderBeginTag(HtmlTextWriterTag.Div);

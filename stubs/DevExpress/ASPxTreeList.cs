@@ -50,7 +50,7 @@ namespace DevExpress.Web.ASPxTreeList
         }
 
         public string Key { get; private set; }
-        /// <summary>A linha (DataRow) ou objeto do nó.</summary>
+        /// <summary>A linha (DataRow) do nó.</summary>
         public object DataItem { get; private set; }
         /// <summary>O nó pai (null nos nós de primeiro nível).</summary>
         public TreeListNode ParentNode { get; internal set; }
@@ -191,14 +191,6 @@ namespace DevExpress.Web.ASPxTreeList
         public void UnselectAll()
         {
             ChavesSelecionadas = new List<string>();
-        }
-
-        public TreeListNode FindNodeByKeyValue(string keyValue)
-        {
-            foreach (TreeListNode no in EmOrdem(Nodes))
-                if (no.Key == keyValue)
-                    return no;
-            return null;
         }
 
         /// <summary>O substituto mostra sempre todos os nós abertos.</summary>

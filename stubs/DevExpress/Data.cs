@@ -1,5 +1,5 @@
 // Substituto (stand-in) dos argumentos de edição DevExpress.Web.Data (layout antigo): o evento
-// RowUpdating da grade recebe as chaves, os valores antigos e os novos da linha editada.
+// RowUpdating da grade recebe as chaves e os valores novos da linha editada.
 using System.Collections.Specialized;
 using System.ComponentModel;
 
@@ -10,11 +10,9 @@ namespace DevExpress.Web.Data
     public class ASPxDataUpdatingEventArgs : CancelEventArgs
     {
         private readonly OrderedDictionary _keys = new OrderedDictionary();
-        private readonly OrderedDictionary _oldValues = new OrderedDictionary();
         private readonly OrderedDictionary _newValues = new OrderedDictionary();
 
         public OrderedDictionary Keys { get { return _keys; } }
-        public OrderedDictionary OldValues { get { return _oldValues; } }
         public OrderedDictionary NewValues { get { return _newValues; } }
     }
 }
