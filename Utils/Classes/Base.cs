@@ -17,11 +17,6 @@ namespace Utils.Classes
             get { return Convert.ToString(SessionsRep.GetSession(this, Sessoes.NomeUsuario_Logado)); }
         }
 
-        public string LoginUsuarioLogado
-        {
-            get { return Convert.ToString(SessionsRep.GetSession(this, Sessoes.LoginUsuario_Logado)); }
-        }
-
         public int IdEmpresaLogada
         {
             get { return Convert.ToInt32(SessionsRep.GetSession(this, Sessoes.IdEmpresa_Logado)); }

@@ -52,19 +52,8 @@ namespace Utils.Controls
         public string Valor { get { return SelectedValue; } set { Listas.Selecionar(this, value); } }
     }
 
-    /// <summary>Botão de imagem que troca a imagem quando o mouse passa por cima.</summary>
+    /// <summary>Botão de imagem (o tipo que a página inicial declara para os módulos).</summary>
     public class HoverImageButton : ImageButton
     {
-        public string HoverImageUrl { get; set; }
-
-        protected override void AddAttributesToRender(System.Web.UI.HtmlTextWriter writer)
-        {
-            if (!string.IsNullOrEmpty(HoverImageUrl))
-            {
-                writer.AddAttribute("onmouseover", "this.src='" + ResolveClientUrl(HoverImageUrl) + "'");
-                writer.AddAttribute("onmouseout", "this.src='" + ResolveClientUrl(ImageUrl) + "'");
-            }
-            base.AddAttributesToRender(writer);
-        }
     }
 }
