@@ -5,7 +5,7 @@ using Utils.Classes;
 namespace ControleAcesso.Classes.Parametro
 {
     /// <summary>
-    /// Searches the parameters kept per company and module.
+    /// Pesquisa os parâmetros guardados por empresa e módulo.
     /// </summary>
     public class PARAMETRO
     {
@@ -42,7 +42,7 @@ namespace ControleAcesso.Classes.Parametro
         }
 
         /// <summary>
-        /// The value of the first parameter found, or an empty text when there is none.
+        /// O valor do primeiro parâmetro encontrado, ou texto vazio quando não há nenhum.
         /// </summary>
         public string GetValorParametro(string idEmpresa, string sigla, string grupoParametro, string ano,
                                         string nomeParametro, string idParametro = null)
