@@ -542,8 +542,8 @@ namespace DevExpress.Web.ASPxGridView
             }
             if (VisibleRowCount == 0)
             {
-                w.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(1, cols.Count).ToString(CultureInfo.InvariantCulture));
                 w.RenderBeginTag(HtmlTextWriterTag.Tr);
+                w.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(1, cols.Count).ToString(CultureInfo.InvariantCulture));
                 w.RenderBeginTag(HtmlTextWriterTag.Td);
                 w.Write("Nenhum registro");
                 w.RenderEndTag();
