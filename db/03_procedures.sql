@@ -45,8 +45,8 @@ BEGIN
 END;
 $$
 
--- Texto da funcionalidade auditada, conforme o enum DominioCA.DomFuncionalidadeModulo<SIGLA>
--- do módulo ('_' como espaço). A SIGLA vem da tabela MODULO.
+-- Texto da funcionalidade auditada, conforme o enum DominioCA.DomFuncionalidadeModuloCA ('_' como
+-- espaço); só o módulo CA (SIGLA da tabela MODULO) audita aqui.
 CREATE OR REPLACE FUNCTION GETFUNCIONALIDADE(pIdModulo NUMBER, pIdFuncionalidade NUMBER) RETURN VARCHAR2
 AS
     vSigla VARCHAR2(10);
@@ -65,70 +65,6 @@ BEGIN
             WHEN 7 THEN 'Cadastrar Permissao Acesso'
             WHEN 8 THEN 'Cadastrar Usuario Perfil'
             WHEN 9 THEN 'Cadastrar Usuario Departamento' END;
-    ELSIF vSigla = 'CF' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Cadastrar Pais'
-            WHEN 2 THEN 'Cadastrar Municipio'
-            WHEN 3 THEN 'Parametros'
-            WHEN 4 THEN 'Cadastrar Nivel Escolar'
-            WHEN 5 THEN 'Cadastrar Modalidade Escolar'
-            WHEN 6 THEN 'Cadastrar Serie Escolar'
-            WHEN 7 THEN 'Cadastrar Instituicao Ensino'
-            WHEN 8 THEN 'Cadastrar Instituicao Ensino SeriesCursos'
-            WHEN 9 THEN 'Cadastrar Templates Horarios'
-            WHEN 10 THEN 'Cadastrar Turmas'
-            WHEN 11 THEN 'Cadastrar Turmas Horarios'
-            WHEN 12 THEN 'Cadastrar Instituicao Usuario'
-            WHEN 18 THEN 'Cadastrar Endereco'
-            WHEN 19 THEN 'Cadastrar Endereco Eletronico'
-            WHEN 20 THEN 'Cadastrar Telefone'
-            WHEN 21 THEN 'Cadastrar Grupo Mensagem'
-            WHEN 22 THEN 'Cadastrar Grupo Mensagem Destinatario'
-            WHEN 23 THEN 'Cadastrar Mensagem'
-            WHEN 24 THEN 'Cadastrar Mensagem Destinatario' END;
-    ELSIF vSigla = 'VT' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Cadastrar Locations'
-            WHEN 2 THEN 'Gerar Fatura Locations'
-            WHEN 3 THEN 'Gerar Titulo'
-            WHEN 4 THEN 'Cadastrar PedidoVT'
-            WHEN 5 THEN 'Cadastrar PedidoVT Itens'
-            WHEN 6 THEN 'Cadastrar Location DadosCobranca'
-            WHEN 18 THEN 'Cadastrar Endereco'
-            WHEN 19 THEN 'Cadastrar Endereco Eletronico'
-            WHEN 20 THEN 'Cadastrar Telefone' END;
-    ELSIF vSigla = 'ES' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Cadastrar Alunos'
-            WHEN 2 THEN 'Cadastrar Alunos Turmas'
-            WHEN 3 THEN 'Processar Arquivo Auditoria'
-            WHEN 4 THEN 'Pre Cadastro Aluno' END;
-    ELSIF vSigla = 'SN' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Sincronizar Instituicao Ensino'
-            WHEN 2 THEN 'Sincronizar Providers'
-            WHEN 3 THEN 'Sincronizar Alunos'
-            WHEN 4 THEN 'Sincronizar Users'
-            WHEN 5 THEN 'Sincronizar ScheduleRestr' END;
-    ELSIF vSigla = 'IM' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Importar Dados CCT' END;
-    ELSIF vSigla = 'CC' THEN
-        -- no enum, os membros sem valor seguem de 1: 2 a 6
-        RETURN CASE f
-            WHEN 1 THEN 'Cadastrar Empresas Transportes'
-            WHEN 2 THEN 'Cadastrar Tipos Movimentos'
-            WHEN 3 THEN 'Cadastrar Aplicacoes'
-            WHEN 4 THEN 'Cadastrar Aplicacoes Grupos'
-            WHEN 5 THEN 'Cadastrar Empresas Transportes ContaCorrente'
-            WHEN 6 THEN 'Cadastrar Repasses'
-            WHEN 18 THEN 'Cadastrar Endereco'
-            WHEN 19 THEN 'Cadastrar Endereco Eletronico'
-            WHEN 20 THEN 'Cadastrar Telefone' END;
-    ELSIF vSigla = 'IT' THEN
-        RETURN CASE f
-            WHEN 1 THEN 'Cadastrar Caixa'
-            WHEN 2 THEN 'Cadastrar Produto' END;
     END IF;
     RETURN NULL;
 END;

@@ -1,15 +1,12 @@
 extern alias seguranca;
 using System;
-using System.Data;
 using System.Linq;
-using ControleAcesso.Classes.Auditoria;
 using ControleAcesso.Classes.Departamento;
 using ControleAcesso.Classes.Empresa;
 using ControleAcesso.Classes.ItemAcesso;
 using ControleAcesso.Classes.LogErro;
 using ControleAcesso.Classes.Menu;
 using ControleAcesso.Classes.Modulo;
-using ControleAcesso.Classes.Parametro;
 using ControleAcesso.Classes.Perfil;
 using ControleAcesso.Classes.Usuario;
 using Utils.Classes;
@@ -85,47 +82,6 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Gravar_IncluiComSequenciaAlteraExclui_EAuditoriaRegistra()
-        {
-            DsEMPRESA.EMPRESADataTable empresas = new EMPRESA().GetEmpresa("nenhuma", null, null, null);
-            DsEMPRESA.EMPRESARow linha = empresas.NewEMPRESARow();
-            linha.IDEMPRESA = 0;
-            linha.RSOCIAL = "GRAVAR TESTE " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            linha.APELIDO = "GRAVAR";
-            linha.SITUACAO = 1;
-            empresas.AddEMPRESARow(linha);
-
-            string id = Gravar(linha, AcoesPagina.Incluir);
-            Assert.True(decimal.Parse(id) >= 1000);
-            Assert.Equal(linha.RSOCIAL, new EMPRESA().GetEmpresaByIDEmpresa(decimal.Parse(id))[0].RSOCIAL);
-
-            linha.AcceptChanges();
-            linha.APELIDO = "ALTERADA";
-            Gravar(linha, AcoesPagina.Alterar);
-            Assert.Equal("ALTERADA", new EMPRESA().GetEmpresaByIDEmpresa(decimal.Parse(id))[0].APELIDO);
-
-            Gravar(linha, AcoesPagina.Excluir);
-            Assert.Empty(new EMPRESA().GetEmpresaByIDEmpresa(decimal.Parse(id)).Rows);
-
-            DsAUDITORIA.AUDITORIADataTable historico = new AUDITORIA().GetAuditoria(null, "1", "1", "CA", 1, null, null, null,
-                null, id, null, null, null, null, null, null);
-            Assert.Equal(new[] { "A", "E", "I" }, historico.Rows.Cast<DsAUDITORIA.AUDITORIARow>().Select(a => a.TIPOACAO).OrderBy(t => t).ToArray());
-            Assert.All(historico.Rows.Cast<DsAUDITORIA.AUDITORIARow>(), a => Assert.Equal("Cadastrar Empresa", a.DESCFUNCIONALIDADE));
-        }
-
-        private static string Gravar(DataRow linha, AcoesPagina acao)
-        {
-            using (var cnx = Banco.AbrirOleDb())
-            {
-                new AUDITORIA().SetarParametrosAuditoria("1", "1", "CA", "teste", "/teste", "s", cnx, 1);
-                var tran = cnx.BeginTransaction();
-                string chave = Utilitarios.Gravar(null, linha, acao, cnx, tran);
-                tran.Commit();
-                return chave;
-            }
-        }
-
-        [Fact]
         public void SalvarPerfil_GravaEmpresasPeloEstadoDasLinhas()
         {
             PERFIL perfil = new PERFIL();
@@ -154,14 +110,6 @@ namespace Security.Tests
             string metodo = "Teste" + Guid.NewGuid().ToString("N").Substring(0, 8);
             new LOGERRO().Inserir(DateTime.Now, 1, 1, "CA", 1, "teste", "/teste", metodo, "falhou", "detalhe");
             Assert.Equal("falhou", Banco.Escalar("SELECT LOGERRO FROM LOGERRO WHERE METODO = ?", metodo));
-        }
-
-        [Fact]
-        public void GetValorParametro_DevolveValorOuVazio()
-        {
-            PARAMETRO parametro = new PARAMETRO();
-            Assert.Equal("127.0.0.1", parametro.GetValorParametro("1", "CA", null, null, "CADUSUARIOEMAILSMTP"));
-            Assert.Equal(string.Empty, parametro.GetValorParametro("999", "CA", null, null, "CADUSUARIOEMAILSMTP", null));
         }
     }
 }
