@@ -130,26 +130,23 @@ namespace Utils.Classes
         #endregion
 
         #region Controles da página
-        /// <summary>Limpa e habilita os controles ligados a colunas.</summary>
+        /// <summary>Limpa os controles ligados a colunas (a habilitação fica com as regras da página).</summary>
         public static void PreparaInclusao(Page pagina)
         {
             foreach (IControleUtils controle in ControlesLigados(pagina))
-            {
                 controle.Valor = string.Empty;
-                controle.Enabled = true;
-            }
         }
 
-        /// <summary>Preenche os controles com a linha e os habilita.</summary>
+        /// <summary>Preenche os controles com a linha (a habilitação fica com as regras da página).</summary>
         public static void PreparaAlteracao(Page pagina, DataRow linha)
         {
-            PreencherControles(pagina, linha, true);
+            PreencherControles(pagina, linha, false);
         }
 
         /// <summary>Preenche os controles com a linha, só para leitura.</summary>
         public static void PreparaVisualizacao(Page pagina, DataRow linha)
         {
-            PreencherControles(pagina, linha, false);
+            PreencherControles(pagina, linha, true);
         }
 
         /// <summary>"" quando os obrigatórios estão preenchidos; senão, a mensagem com os que faltam.</summary>
@@ -187,13 +184,14 @@ namespace Utils.Classes
             }
         }
 
-        private static void PreencherControles(Page pagina, DataRow linha, bool habilitar)
+        private static void PreencherControles(Page pagina, DataRow linha, bool desabilitar)
         {
             foreach (IControleUtils controle in ControlesLigados(pagina))
             {
                 if (linha.Table.Columns.Contains(controle.CampoBanco))
                     controle.Valor = Convert.ToString(linha[controle.CampoBanco]);
-                controle.Enabled = habilitar;
+                if (desabilitar)
+                    controle.Enabled = false;
             }
         }
 

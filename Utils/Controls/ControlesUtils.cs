@@ -1,3 +1,4 @@
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace Utils.Controls
@@ -36,7 +37,22 @@ namespace Utils.Controls
         }
     }
 
-    public class DropDownListUtils : DropDownList, IControleUtils
+    /// <summary>
+    /// A lista de todas as páginas (as asp:DropDownList, pelo tagMapping do Web.config, e as
+    /// DropDownListUtils): o Mono desenha a lista desabilitada só com a classe aspNetDisabled, e o
+    /// navegador a deixaria mudar; aqui ela sai com disabled="disabled", como no .NET.
+    /// </summary>
+    public class ListaSuspensa : DropDownList
+    {
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            if (!IsEnabled)
+                writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
+            base.AddAttributesToRender(writer);
+        }
+    }
+
+    public class DropDownListUtils : ListaSuspensa, IControleUtils
     {
         public string CampoBanco { get; set; }
         public string NomeCampo { get; set; }

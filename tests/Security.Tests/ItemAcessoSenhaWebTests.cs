@@ -24,6 +24,11 @@ namespace Security.Tests
             nav.Abrir("/ControleAcesso/Default.aspx");
             nav.Abrir(Cons);
             Clicar(nav, "btnIncluir");
+            // O tipo que a inclusão traz, "Item de Menu", tem sequência, mas não URL, nome do objeto nem imagens
+            Dictionary<string, string> habilitados = nav.CamposVisiveis();
+            Assert.Contains(nav.Nome("txtSequencia"), habilitados.Keys);
+            foreach (string campo in new[] { "txtUrl", "txtNomeObj", "txtImagemAtiva" })
+                Assert.DoesNotContain(nav.Nome(campo), habilitados.Keys);
 
             // Página: módulo (monta os pais), tipo, e os campos que o tipo pede
             Mudar(nav, "ddlModulo", "1");

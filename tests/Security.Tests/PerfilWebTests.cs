@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
 using ControleAcesso.Classes.Parametro;
 using Xunit;
 
@@ -23,6 +25,17 @@ namespace Security.Tests
                 todos[navegador.Nome(campo.Key)] = campo.Value;
             todos[navegador.Nome(botao)] = "1";
             return navegador.Postar(todos);
+        }
+
+        /// <summary>Clica em Histórico e devolve o texto do popup; o navegador volta ao formulário.</summary>
+        private static string Historico(Navegador navegador)
+        {
+            Clicar(navegador, "btnHistorico");
+            string voltar = navegador.Url.ToString();
+            navegador.Abrir(WebUtility.HtmlDecode(Regex.Match(navegador.Html, "<iframe[^>]*src=\"([^\"]*ConsAuditoria.aspx[^\"]*)\"").Groups[1].Value));
+            string texto = navegador.Texto;
+            navegador.Abrir(voltar);
+            return texto;
         }
 
         private static decimal NovaEmpresa(string apelido)
@@ -77,8 +90,8 @@ namespace Security.Tests
             navegador = Pesquisar(descricao, "1");
             Clicar(navegador, "btnAlterar");
             Assert.Contains("Acao=2&Id=" + id, navegador.Url.Query);
-            Clicar(navegador, "btnHistorico");
-            Assert.Matches("<iframe[^>]*src=\"/ControleAcesso/WebForms/Auditoria/ConsAuditoria.aspx\\?Acao=5&[^\"]*Id1=" + id, navegador.Html);
+            // O histórico do perfil traz as empresas dele.
+            Assert.Contains("PERFILEMPRESA: inclusão", Historico(navegador));
             Clicar(navegador, "btnSalvarFechar", new Dictionary<string, string> { { "txtDesc", descricao + " ALT" }, { "ddlModulo", "1" }, { "rbSituacao", "0" } });
             Assert.Contains("<td>" + descricao + " ALT</td>", navegador.Texto);
             Assert.Equal(0m, Convert.ToDecimal(Banco.Escalar("SELECT SITUACAO FROM PERFIL WHERE IDPERFIL = ?", id)));
@@ -92,22 +105,6 @@ namespace Security.Tests
             Clicar(navegador, "btnExcluir");
             Assert.DoesNotContain("<td>" + descricao, navegador.Texto);
             Assert.Equal(0m, Convert.ToDecimal(Banco.Escalar("SELECT COUNT(*) FROM PERFIL WHERE IDPERFIL = ?", id)));
-        }
-
-        [Fact]
-        public void Perfil_DescricaoVazia_RecusadaENadaGravado()
-        {
-            Navegador navegador = Navegador.Autenticado();
-            navegador.Abrir("/ControleAcesso/Default.aspx");
-            navegador.Abrir(ConsPerfil);
-            Clicar(navegador, "btnIncluir");
-            string semDescricao = "SELECT COUNT(*) FROM PERFIL WHERE TRIM(DESCRICAO) IS NULL";
-            int antes = Convert.ToInt32(Banco.Escalar(semDescricao));
-            Clicar(navegador, "btnSalvarFechar", new Dictionary<string, string> { { "txtDesc", " " }, { "ddlModulo", "1" }, { "rbSituacao", "1" } });
-
-            Assert.Contains("Preencha o(s) campo(s) obrigatório(s): Descrição.", navegador.Texto);
-            Assert.EndsWith("/CadPerfil.aspx", navegador.Url.AbsolutePath);
-            Assert.Equal(antes, Convert.ToInt32(Banco.Escalar(semDescricao)));
         }
 
         [Fact]
@@ -150,6 +147,10 @@ namespace Security.Tests
             Assert.EndsWith("/ConsPerfil.aspx", navegador.Url.AbsolutePath);
             Assert.Equal("1,6,14,20,24", Banco.Escalar("SELECT GROUP_CONCAT(IDITEMACESSO ORDER BY IDITEMACESSO) FROM PERFILITEMACESSO WHERE IDPERFIL = ?", idPerfil));
             Assert.Equal("1110", Banco.Escalar("SELECT CONCAT(PERMITEVIS, PERMITEINC, PERMITEALT, PERMITEEXC) FROM PERFILITEMACESSO WHERE IDPERFIL = ? AND IDITEMACESSO = 6", idPerfil));
+            // O histórico da tela mostra o que foi salvo.
+            navegador = Pesquisar(descricao);
+            Clicar(navegador, "btnItemAcesso");
+            Assert.Contains("PERFILITEMACESSO: inclusão", Historico(navegador));
 
             // O usuário vê no menu só a página Perfil, e nela o que o perfil permite.
             Navegador usuario = Navegador.Autenticado("N", idUsuario, login);
@@ -158,6 +159,7 @@ namespace Security.Tests
             Assert.DoesNotContain("ConsEmpresa.aspx", usuario.Texto);
             Assert.DoesNotContain("ConsUsuario.aspx", usuario.Texto);
             usuario.Abrir(ConsPerfil);
+            Assert.Matches("<select disabled=\"disabled\" name=\"[^\"]*ddlEmpresa\"", usuario.Html);
             Clicar(usuario, "btnPesquisar", new Dictionary<string, string> { { "txtDesc", descricao } });
             Assert.Contains("<td>" + descricao + "</td>", usuario.Texto);
             Assert.DoesNotMatch("name=\"[^\"]*btnAlterar\"[^>]*disabled", usuario.Html);

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Security.Tests
@@ -77,6 +80,16 @@ namespace Security.Tests
         [Fact]
         public void Menu_MostraItensDoPerfilEItensFixos_ESairVoltaAoLogin()
         {
+            // Um ramo de três níveis do perfil do administrador: Cadastros > submenu > página.
+            string submenu = "SUBMENU " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string item = "INSERT INTO ITEMACESSO (IDITEMACESSO, DESCRICAO, SEQUENCIA, SITUACAO, IDPERMISSAOPAI, URL, EXIBEMENU, IDMODULO, TIPOOBJ) " +
+                          "VALUES (SEQ_ITEMACESSO.NEXTVAL, ?, 90, 1, ?, ?, 1, 1, ?)";
+            Banco.Escalar(item, submenu, 1, DBNull.Value, 0);
+            object idSubmenu = Banco.Escalar("SELECT IDITEMACESSO FROM ITEMACESSO WHERE DESCRICAO = ?", submenu);
+            Banco.Escalar(item, submenu + " PAGINA", idSubmenu, "WebForms/Teste/" + submenu.Substring(8) + ".aspx", 1);
+            Banco.Escalar("INSERT INTO PERFILITEMACESSO (IDPERFIL, IDITEMACESSO, PERMITEVIS, PERMITEINC, PERMITEALT, PERMITEEXC) " +
+                          "SELECT 1, IDITEMACESSO, 1, 1, 1, 1 FROM ITEMACESSO WHERE DESCRICAO LIKE ?", submenu + "%");
+
             Navegador navegador = Navegador.Autenticado();
             navegador.Abrir("/ControleAcesso/Default.aspx");
             string html = navegador.Texto;
@@ -87,6 +100,10 @@ namespace Security.Tests
             int senha = html.IndexOf(">Manutenção de Senha<");
             int sair = html.IndexOf(">Sair<");
             Assert.True(cadastros > 0 && cadastros < senha && senha < sair);
+            Assert.Single(Regex.Matches(html, ">" + submenu + "<").Cast<Match>());
+            Assert.Single(Regex.Matches(html, ">" + submenu + " PAGINA<").Cast<Match>());
+            Banco.Escalar("DELETE FROM PERFILITEMACESSO WHERE IDITEMACESSO IN (SELECT IDITEMACESSO FROM ITEMACESSO WHERE DESCRICAO LIKE ?)", submenu + "%");
+            Banco.Escalar("DELETE FROM ITEMACESSO WHERE DESCRICAO LIKE ?", submenu + "%");
 
             navegador.ClicarLink("Sair");
             Assert.EndsWith("/ControleAcesso/Login/Login.aspx", navegador.Url.AbsolutePath);

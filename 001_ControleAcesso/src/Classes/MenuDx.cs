@@ -87,7 +87,7 @@ namespace ControleAcesso.Classes
                 else
                 {
                     MenuItem menuFilho = AdicionarNodeFilho(item, linhaMenu, pagina);
-                    item.Items.Add(AdicionarNodes(menuFilho, linhaMenu, menusLiberados, pagina));
+                    AdicionarNodes(menuFilho, linhaMenu, menusLiberados, pagina);
                 }
             };
             return item;

@@ -298,8 +298,8 @@ namespace ControleAcesso.WebForms.Perfil
                 {
                     conn.Open();
 
-                    // seta AUDITORIA.IDEVENTO para ALTERAR
-                    int idEvento = (int)ControleAcesso.Classes.DominioCA.DomEventoCA.Alterar;
+                    // funcionalidade da auditoria: a mesma que o botão Histórico desta tela consulta
+                    int idEvento = (int)ControleAcesso.Classes.DominioCA.DomFuncionalidadeModuloCA.Cadastrar_Permissao_Acesso;
 
                     ControleAcesso.Classes.Auditoria.AUDITORIA auditoria = new ControleAcesso.Classes.Auditoria.AUDITORIA();
                     auditoria.SetarParametrosAuditoria(IdEmpresaLogada.ToString(), IdUsuarioLogado.ToString(), SiglaModulo, this.Page.Request.UserHostName, this.Page.Request.Url.ToString(), "s", conn, idEvento);
