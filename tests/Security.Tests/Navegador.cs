@@ -14,7 +14,7 @@ namespace Security.Tests
     /// </summary>
     internal class Navegador
     {
-        private readonly CookieContainer _cookies = new CookieContainer();
+        private readonly CookieContainer _cookies;
         private readonly HttpClient _cliente;
         public static readonly Uri Endereco = new Uri("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("WEB_PORT") ?? "8080"));
 
@@ -25,10 +25,21 @@ namespace Security.Tests
         public HttpStatusCode Status { get; private set; }
         public string TipoConteudo { get; private set; }
 
-        public Navegador()
+        public Navegador() : this(new CookieContainer())
         {
+        }
+
+        private Navegador(CookieContainer cookies)
+        {
+            _cookies = cookies;
             _cliente = new HttpClient(new HttpClientHandler { CookieContainer = _cookies, AllowAutoRedirect = true });
             _cliente.Timeout = TimeSpan.FromMinutes(3);
+        }
+
+        /// <summary>Outra aba deste navegador: os mesmos cookies (a mesma sessão), com a sua própria página.</summary>
+        public Navegador NovaAba()
+        {
+            return new Navegador(_cookies);
         }
 
         /// <summary>Entra como o usuário teria entrado: com o ticket que o login emitiria.</summary>

@@ -100,6 +100,7 @@ namespace Security.Tests
             Assert.Contains("Acao=3&Id=" + id, navegador.Url.Query);
             Assert.Matches("<input[^>]*value=\"" + descricao + " ALT\"[^>]*name=\"[^\"]*txtDesc\" disabled", navegador.Texto);
             Assert.Matches("<input[^>]*name=\"[^\"]*btnSalvarFechar\"[^>]*disabled", navegador.Html);
+            Assert.Matches("<input[^>]*name=\"[^\"]*btnExcluir\"[^>]*disabled", navegador.Html);
 
             navegador = Pesquisar(descricao);
             Clicar(navegador, "btnExcluir");
@@ -151,6 +152,9 @@ namespace Security.Tests
             navegador = Pesquisar(descricao);
             Clicar(navegador, "btnItemAcesso");
             Assert.Contains("PERFILITEMACESSO: inclusão", Historico(navegador));
+            // Salvar sem mudanças volta à lista.
+            Clicar(navegador, "btnSalvarFechar");
+            Assert.EndsWith("/ConsPerfil.aspx", navegador.Url.AbsolutePath);
 
             // O usuário vê no menu só a página Perfil, e nela o que o perfil permite.
             Navegador usuario = Navegador.Autenticado("N", idUsuario, login);
@@ -205,6 +209,9 @@ namespace Security.Tests
             Assert.Equal(departamento, parametro.GetValorParametro(empresa, "CA", null, null, "DEPARTUSUARIOESCOLAR"));
             Assert.Equal("senha", parametro.GetValorParametro(empresa, "CA", "VTMANAGER", null, "CADUSUARIOEMAILSENHAAUT"));
 
+            // Um parâmetro sem campo na tela (a cópia) fica como está ao salvar.
+            Banco.Escalar("INSERT INTO PARAMETRO (IDPARAMETRO, IDEMPRESA, SIGLA, GRUPOPARAMETRO, NOMEPARAMETRO, VALORPARAMETRO, ANO) " +
+                          "VALUES (SEQ_PARAMETRO.NEXTVAL, ?, 'CA', 'VTMANAGER', 'CADUSUARIOEMAILCOPIA', 'copia@localhost', 2026)", empresa);
             navegador.Abrir(CadParametro);
             Assert.Contains("value=\"novo@localhost\"", navegador.Texto);
             campos["txtEmailRemetente"] = "alterado@localhost";
@@ -212,7 +219,8 @@ namespace Security.Tests
             Clicar(navegador, "btnSalvarFechar", campos);
             Assert.Equal("alterado@localhost", parametro.GetValorParametro(empresa, "CA", null, null, "CADUSUARIOEMAILREMETENTE"));
             Assert.Equal("senha", parametro.GetValorParametro(empresa, "CA", null, null, "CADUSUARIOEMAILSENHAAUT"));
-            Assert.Equal(6m, Convert.ToDecimal(Banco.Escalar("SELECT COUNT(*) FROM PARAMETRO WHERE IDEMPRESA = ?", empresa)));
+            Assert.Equal("copia@localhost", parametro.GetValorParametro(empresa, "CA", null, null, "CADUSUARIOEMAILCOPIA"));
+            Assert.Equal(7m, Convert.ToDecimal(Banco.Escalar("SELECT COUNT(*) FROM PARAMETRO WHERE IDEMPRESA = ?", empresa)));
         }
     }
 }

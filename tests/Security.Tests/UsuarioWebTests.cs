@@ -22,15 +22,19 @@ namespace Security.Tests
         [Fact]
         public void Usuario_IncluiColaborador_EnviaLoginESenhaPorEmail_EVoltaAPesquisa()
         {
+            string login = Unico("inc"), cpf = Cpf();
+            Navegador n = Consulta();
+            Incluir(n, "1");
+            Link(n, "Departamentos");
+            Clicar(n, "btnAdd", Campos("ddlDepartamento", "1"));
+            Link(n, "Usuário");
+            // Sem servidor de e-mail no ar (parâmetro da carga), nada é gravado e o cadastro pode ser salvo de novo.
+            Clicar(n, "btnSalvarFechar", Dados("Colaborador " + login, cpf, login + "@Exemplo.com", login));
+            Assert.EndsWith("/CadUsuario.aspx", n.Url.AbsolutePath);
+            Assert.Equal(0m, Numero("SELECT COUNT(*) FROM USUARIO WHERE LOGIN = ?", login));
             using (CaixaPostal caixa = new CaixaPostal())
             {
-                string login = Unico("inc");
-                Navegador n = Consulta();
-                Incluir(n, "1");
-                Link(n, "Departamentos");
-                Clicar(n, "btnAdd", Campos("ddlDepartamento", "1"));
-                Link(n, "Usuário");
-                Clicar(n, "btnSalvarFechar", Dados("Colaborador " + login, Cpf(), login + "@Exemplo.com", login));
+                Clicar(n, "btnSalvarFechar", Dados("Colaborador " + login, cpf, login + "@Exemplo.com", login));
 
                 Assert.Contains("Um email foi enviado para o usuário informando seu Login e Senha!", n.Texto);
                 Assert.Contains(">COLABORADOR " + login.ToUpper() + "<", n.Texto);
@@ -146,6 +150,15 @@ namespace Security.Tests
             Assert.Contains("ConsAuditoria.aspx?Acao=5&GeraPostBackVolta=n&Titulo=Departamentos+do+Usu%c3%a1rio&Id1=" + id + "&Func=9&Sigla=CA", n.Texto);
             Clicar(n, "btnSalvarFechar");
             Assert.Equal(1m, Numero("SELECT COUNT(*) FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ?", id));
+
+            // Com a tela de outro usuário aberta depois noutra aba, esta remove e salva os seus.
+            decimal outro = CriarUsuario(Unico("dep"));
+            Clicar(n, "btnDepartamento");
+            n.NovaAba().Abrir(n.Url.PathAndQuery.Replace("Id=" + id, "Id=" + outro));
+            Clicar(n, "btnExcluir", Campos(n.Nome("grdItem") + "$S", id + "1"));
+            Clicar(n, "btnSalvarFechar");
+            Assert.Equal(0m, Numero("SELECT COUNT(*) FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ?", id));
+            Assert.Equal(1m, Numero("SELECT COUNT(*) FROM USUARIODEPARTAMENTO WHERE IDUSUARIO = ?", outro));
         }
 
         [Fact]
@@ -158,6 +171,10 @@ namespace Security.Tests
             Assert.Contains("Relacionar Perfis [USUARIO " + login.ToUpper() + "]", n.Texto);
             // Perfis sob os seus módulos na árvore.
             Assert.Matches("value=\"-3\" /> ESCOLAR<ul[^>]*>\\s*<li><input[^>]*value=\"3\" /> USUARIO ESCOLAR", n.Texto);
+            // Salvar sem mudanças volta à lista; a tela abre de novo.
+            Clicar(n, "btnSalvarFechar");
+            Assert.EndsWith("/ConsUsuario.aspx", n.Url.AbsolutePath);
+            Clicar(n, "btnPerfil");
 
             string arvore = n.Nome("tvPerfilAcesso") + "$S";
             Clicar(n, "btnAdd", Campos(arvore, "3"));

@@ -126,6 +126,15 @@ namespace ControleAcesso.Login
                     USUARIO usuario = new USUARIO();
                     menu = usuario.GetItemAcessoByUsuario(IdUsuarioLogado, IdEmpresaLogada.ToString(), null);
                     SessionsRep.AddSession(this.Page, Sessoes.Menu, menu);
+                    // The user data is packed into the authentication cookie as a query-style
+                    // string (names URL-encoded), so that other modules can read it. It is written
+                    // before either redirect below, since Default.aspx needs it.
+                    Seguranca.CriarCookieAutenticacao(this.Page,
+                                                      SessionsRep.GetSession(this.Page, Sessoes.LoginUsuario_Logado).ToString(),
+                                                      80, "idModulo=ControleAcesso&idUsuario=" + this.IdUsuarioLogado.ToString()
+                                                        + "&NomeCompleto=" + HttpUtility.UrlEncode(NomeUsuarioLogado) + "&AlteraSenha=" + SessionsRep.GetSession(this.Page, Sessoes.AlteraSenha_Login).ToString()
+                                                        + "&idEmpresa=" + IdEmpresaLogada + "&nomeEmpresa=" + HttpUtility.UrlEncode(NomeEmpresaLogada)
+                                                        + "&dataHoraLogon=" + SessionsRep.GetSession(this.Page, Sessoes.DataHora_Logon).ToString()); //passar todas as infos da session...
                     // Gives the ReturnUrl from the request or the configured default page.
                     string urlLogon = FormsAuthentication.GetRedirectUrl(txtUsuario.Text, false);
                     // If the target would be this login page, the user is sent to Default.aspx
@@ -135,14 +144,6 @@ namespace ControleAcesso.Login
                         Response.Redirect("~/Default.aspx?AlteraSenha=" + SessionsRep.GetSession(this.Page, Sessoes.AlteraSenha_Login).ToString());
                         return;
                     }
-                    // The user data is packed into the authentication cookie as a query-style
-                    // string, so that other modules can read it.
-                    Seguranca.CriarCookieAutenticacao(this.Page,
-                                                      SessionsRep.GetSession(this.Page, Sessoes.LoginUsuario_Logado).ToString(),
-                                                      80, "idModulo=ControleAcesso&idUsuario=" + this.IdUsuarioLogado.ToString()
-                                                        + "&NomeCompleto=" + NomeUsuarioLogado + "&AlteraSenha=" + SessionsRep.GetSession(this.Page, Sessoes.AlteraSenha_Login).ToString()
-                                                        + "&idEmpresa=" + IdEmpresaLogada + "&nomeEmpresa=" + NomeEmpresaLogada
-                                                        + "&dataHoraLogon=" + SessionsRep.GetSession(this.Page, Sessoes.DataHora_Logon).ToString()); //passar todas as infos da session...
                     Response.Redirect(urlLogon, false);
                 }
             }
@@ -264,6 +265,7 @@ namespace ControleAcesso.Login
             FormsAuthentication.SignOut();
             this.Session.Clear();
             this.lblSenha.Visible = true;
+            this.lblSenha.Text = "Senha";
             this.txtSenha.Visible = true;
             this.ddlEmpresa.Visible = false;
             this.RequiredFieldValidatorEmp.Visible = false;

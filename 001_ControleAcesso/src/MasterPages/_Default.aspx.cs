@@ -114,10 +114,10 @@ namespace MasterPages
             // session value used here must be present or ToString throws.
             Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80,
                                     "idModulo=ControleAcesso&idUsuario=" + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString() +
-                                    "&NomeCompleto=" + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                                    "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                                     "&AlteraSenha=" + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString() +
                                     "&idEmpresa=" + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString() +
-                                    "&nomeEmpresa=" + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                                    "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                                     "&dataHoraLogon=" + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString()
                                     );
 
@@ -130,10 +130,10 @@ namespace MasterPages
             // Same hand-off as the Configurações button, but to /VTManager/.
             Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80,
                                     "idModulo=ControleAcesso&idUsuario=" + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString() +
-                                    "&NomeCompleto=" + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                                    "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                                     "&AlteraSenha=" + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString() +
                                     "&idEmpresa=" + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString() +
-                                    "&nomeEmpresa=" + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                                    "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                                     "&dataHoraLogon=" + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString()
                                     );
 
@@ -146,10 +146,10 @@ namespace MasterPages
             // Same hand-off as the Configurações button, but to /CCT/.
             Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80,
                                     "idModulo=ControleAcesso&idUsuario=" + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString() +
-                                    "&NomeCompleto=" + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                                    "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                                     "&AlteraSenha=" + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString() +
                                     "&idEmpresa=" + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString() +
-                                    "&nomeEmpresa=" + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                                    "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                                     "&dataHoraLogon=" + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString()
                                     );
 
@@ -161,10 +161,10 @@ namespace MasterPages
             // Same hand-off as the Configurações button, but to /Integrador/.
             Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80,
                                     "idModulo=ControleAcesso&idUsuario=" + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString() +
-                                    "&NomeCompleto=" + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                                    "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                                     "&AlteraSenha=" + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString() +
                                     "&idEmpresa=" + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString() +
-                                    "&nomeEmpresa=" + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                                    "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                                     "&dataHoraLogon=" + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString()
                                     );
 

@@ -443,7 +443,8 @@ namespace ControleAcesso.Classes.ItemAcesso
                         // Atualiza a tabela de Auditoria.
                         Conexao.Open();
 
-                        // Event code 4 is used for deletion.
+                        // Code 4 is the Cadastrar_Item_Acesso functionality, the one the page's
+                        // history reads (the event itself comes from the trigger).
                         Int32 Evento = 4; // Exclusão                     
                         AUDITORIA Auditoria = new AUDITORIA();
                         // Audit parameters are set on the open connection before the transaction
@@ -500,7 +501,7 @@ namespace ControleAcesso.Classes.ItemAcesso
                 {
                     Conexao.Open();
 
-                    // The audit event code here is the same 4 used by Excluir.
+                    // Code 4 is the Cadastrar_Item_Acesso functionality, as in Excluir.
                     Int32 Evento = 4;
                     AUDITORIA Auditoria = new AUDITORIA();
                     Auditoria.SetarParametrosAuditoria(idEmpresaLogada.ToString(), idUsuarioLogado.ToString(), SiglaModulo, UserHostName, Url.ToString(), "s", Conexao, Evento);

@@ -162,6 +162,7 @@ namespace ControleAcesso.Classes.Perfil
                     SalvarPerfilEmpresa(idPerfil, PerfilEmpresa, Acao, Conexao, tran);
 
                     tran.Commit();
+                    PerfilEmpresa.AcceptChanges();
                     return true;
                 }
                 catch (Exception ex)
@@ -232,10 +233,8 @@ namespace ControleAcesso.Classes.Perfil
                     Utils.Classes.Utilitarios.Gravar(PerfilEmpresa.GetChanges(), cnx, tran, true);
                 }
 
-                // AcceptChanges runs only after the writes succeed. If a write throws, the row
-                // states stay pending so a retry can resend them. However, the caller's Commit has
-                // not happened yet at this point.
-                PerfilEmpresa.AcceptChanges();
+                // The row states stay pending here: SalvarPerfil accepts them only after its
+                // Commit, so a retry after any failure resends them.
                 return true;
             }
             return true;

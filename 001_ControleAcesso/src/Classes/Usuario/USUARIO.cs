@@ -485,6 +485,12 @@ namespace ControleAcesso.Classes.Usuario
 
                     throw new Exception(oErro.Message);
                 }
+                finally
+                {
+                    // A connection opened here is closed here.
+                    if (autonoma && cnx != null)
+                        cnx.Dispose();
+                }
             }
             else
             {

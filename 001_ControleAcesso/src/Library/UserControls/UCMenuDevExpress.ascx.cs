@@ -64,10 +64,10 @@ namespace ControleAcesso.Library.UserControls
             {
                 Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80, 
                     "idModulo=ControleAcesso&idUsuario=" + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString() + 
-                    "&NomeCompleto=" + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                    "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                     "&AlteraSenha=" + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString() +
                     "&idEmpresa=" + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString() +
-                    "&nomeEmpresa=" + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                    "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                     "&dataHoraLogon=" + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString());
                 
                 Response.Redirect("/VTManager/");
@@ -76,10 +76,10 @@ namespace ControleAcesso.Library.UserControls
             {
                 Utils.Classes.Seguranca.CriarCookieAutenticacao(Page, SessionsRep.GetSession(Page, Sessoes.LoginUsuario_Logado).ToString(), 80,
                     "idModulo=ControleAcesso&idUsuario="      + SessionsRep.GetSession(Page, Sessoes.IdUsuario_Logado).ToString()  +
-                    "&NomeCompleto="   + SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString() +
+                    "&NomeCompleto="   + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeUsuario_Logado).ToString()) +
                     "&AlteraSenha="    + SessionsRep.GetSession(Page, Sessoes.AlteraSenha_Login).ToString()  +
                     "&idEmpresa="      + SessionsRep.GetSession(Page, Sessoes.IdEmpresa_Logado).ToString()   +
-                    "&nomeEmpresa="    + SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString() +
+                    "&nomeEmpresa="    + HttpUtility.UrlEncode(SessionsRep.GetSession(Page, Sessoes.NomeEmpresa_Logado).ToString()) +
                     "&dataHoraLogon="  + SessionsRep.GetSession(Page, Sessoes.DataHora_Logon).ToString());
 
                 Response.Redirect("/Configuracoes/");

@@ -47,9 +47,9 @@ namespace ControleAcesso.WebForms.Auditoria
         private DsAUDITORIA.AUDITORIADataTable historico
         {
             // Kept in session so postbacks (paging, sorting) can rebind the grid without querying
-            // again; pop-ups open in the same session share this key.
-            get { return Utilitarios.GetSession<DsAUDITORIA.AUDITORIADataTable>(this.Page, "historico", false); }
-            set { Utilitarios.AddSession<DsAUDITORIA.AUDITORIADataTable>(this.Page, "historico", value); }
+            // again; one per query string, so each pop-up of the session keeps its own record.
+            get { return Utilitarios.GetSession<DsAUDITORIA.AUDITORIADataTable>(this.Page, "historico" + Request.Url.Query, false); }
+            set { Utilitarios.AddSession<DsAUDITORIA.AUDITORIADataTable>(this.Page, "historico" + Request.Url.Query, value); }
         }
         
         /// <summary>

@@ -304,8 +304,9 @@ namespace ControleAcesso.WebForms.Parametro
                     else
                     {
                         // Updates only when the value differs, so GetChanges stays null when
-                        // nothing was edited and no write takes place.
-                        if (!linhas[0]["VALORPARAMETRO"].ToString().Equals(ObtemValorObjeto(enu)))
+                        // nothing was edited and no write takes place; a name with no control
+                        // (null) keeps its stored value.
+                        if (ObtemValorObjeto(enu) != null && !linhas[0]["VALORPARAMETRO"].ToString().Equals(ObtemValorObjeto(enu)))
                         {
                             linhas[0]["VALORPARAMETRO"] = ObtemValorObjeto(enu);
                             // LoadDataRow with the row's own key merges the new values into the

@@ -43,10 +43,10 @@ namespace ControleAcesso.WebForms.Perfil
         /// </summary>
         private ControleAcesso.Classes.Perfil.DsPERFIL.PERFILEMPRESADataTable PerfilEmpresa
         {
-            // The company list is kept in Session so additions and removals survive postbacks
-            // until SalvarPerfil persists them.
-            get { return Utilitarios.GetSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILEMPRESADataTable>(this, "PerfilEmpresa", false); }
-            set { Utilitarios.AddSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILEMPRESADataTable>(this, "PerfilEmpresa", value); }
+            // The company list is kept in Session, one per profile (Id), so additions and removals
+            // survive postbacks until SalvarPerfil persists them.
+            get { return Utilitarios.GetSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILEMPRESADataTable>(this, "PerfilEmpresa" + Request.QueryString["Id"], false); }
+            set { Utilitarios.AddSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILEMPRESADataTable>(this, "PerfilEmpresa" + Request.QueryString["Id"], value); }
         }
 
         /// <summary>
@@ -275,6 +275,7 @@ namespace ControleAcesso.WebForms.Perfil
                 Classes.Perfil.PERFIL perfil = new Classes.Perfil.PERFIL();
                 PerfilEmpresa = perfil.GetEmpresasByPerfil(codigo.ToString());
 
+                Visualizacao = true;
                 BindPerfilEmpresa();
 
                 // View mode blocks both save buttons and adding companies.

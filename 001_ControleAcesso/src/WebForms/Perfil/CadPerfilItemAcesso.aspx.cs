@@ -32,11 +32,11 @@ namespace ControleAcesso.WebForms.Perfil
 
             get
             {
-                return Utilitarios.GetSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable>(this.Page, "perfilItemAcesso");
+                return Utilitarios.GetSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable>(this.Page, "perfilItemAcesso" + Request.QueryString["Id"]);
             }
             set
             {
-                Utilitarios.AddSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable>(this.Page, "perfilItemAcesso", value);
+                Utilitarios.AddSession<ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable>(this.Page, "perfilItemAcesso" + Request.QueryString["Id"], value);
             }
         }
 
@@ -47,11 +47,11 @@ namespace ControleAcesso.WebForms.Perfil
         {
             get
             {
-                return Utilitarios.GetSession<ControleAcesso.Classes.Menu.DsMENU.CarregaMenuDataTable>(this.Page, "ItensAcessoModulo");
+                return Utilitarios.GetSession<ControleAcesso.Classes.Menu.DsMENU.CarregaMenuDataTable>(this.Page, "ItensAcessoModulo" + Request.QueryString["Id"]);
             }
             set
             {
-                Utilitarios.AddSession<ControleAcesso.Classes.Menu.DsMENU.CarregaMenuDataTable>(this.Page, "ItensAcessoModulo", value);
+                Utilitarios.AddSession<ControleAcesso.Classes.Menu.DsMENU.CarregaMenuDataTable>(this.Page, "ItensAcessoModulo" + Request.QueryString["Id"], value);
             }
         }
 
@@ -289,7 +289,8 @@ namespace ControleAcesso.WebForms.Perfil
         private void Salvar()
         {
             ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable linhasInseridas = new ControleAcesso.Classes.Perfil.DsPERFIL.PERFILITEMACESSODataTable();
-            linhasInseridas.Merge(perfilItemAcesso.GetChanges(), true, MissingSchemaAction.Ignore);
+            if (perfilItemAcesso.GetChanges() != null)
+                linhasInseridas.Merge(perfilItemAcesso.GetChanges(), true, MissingSchemaAction.Ignore);
 
             using (OleDbConnection conn = new OleDbConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {

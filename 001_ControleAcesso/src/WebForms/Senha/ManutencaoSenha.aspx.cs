@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ControleAcesso.Classes;
@@ -117,7 +118,7 @@ namespace ControleAcesso.WebForms.Senha
             else
             {
                 // renovar o login com o novo tipo de senha
-                Seguranca.CriarCookieAutenticacao(this.Page, SessionsRep.GetSession(this.Page, Sessoes.LoginUsuario_Logado).ToString(), 80, "idModulo=ControleAcesso" + "&idUsuario=" + SessionsRep.GetSession(this.Page, Sessoes.IdUsuario_Logado).ToString() + "&NomeCompleto=" + SessionsRep.GetSession(this.Page, Sessoes.NomeUsuario_Logado).ToString() +  "&AlteraSenha=" + "N" + "&idEmpresa=" + SessionsRep.GetSession(this.Page, Sessoes.IdEmpresa_Logado).ToString() + "&nomeEmpresa=" + SessionsRep.GetSession(this.Page, Sessoes.NomeEmpresa_Logado).ToString() + "&dataHoraLogon=" + SessionsRep.GetSession(this.Page, Sessoes.DataHora_Logon).ToString());
+                Seguranca.CriarCookieAutenticacao(this.Page, SessionsRep.GetSession(this.Page, Sessoes.LoginUsuario_Logado).ToString(), 80, "idModulo=ControleAcesso" + "&idUsuario=" + SessionsRep.GetSession(this.Page, Sessoes.IdUsuario_Logado).ToString() + "&NomeCompleto=" + HttpUtility.UrlEncode(SessionsRep.GetSession(this.Page, Sessoes.NomeUsuario_Logado).ToString()) +  "&AlteraSenha=" + "N" + "&idEmpresa=" + SessionsRep.GetSession(this.Page, Sessoes.IdEmpresa_Logado).ToString() + "&nomeEmpresa=" + HttpUtility.UrlEncode(SessionsRep.GetSession(this.Page, Sessoes.NomeEmpresa_Logado).ToString()) + "&dataHoraLogon=" + SessionsRep.GetSession(this.Page, Sessoes.DataHora_Logon).ToString());
                 
                 Response.Redirect(Utilitarios.Redirecionar("/Default.aspx", AcoesPagina.ChamarPagina, "msg", "Senha Alterada com Sucesso!"));
             }

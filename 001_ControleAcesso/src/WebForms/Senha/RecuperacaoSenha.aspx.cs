@@ -202,10 +202,11 @@ namespace ControleAcesso.WebForms.Senha
                     null
                     );
 
-                email.EnviarEmail();
-
+                // A senha é gravada antes do envio: o e-mail só leva uma senha que já vale.
                 USUARIO oUsuario = new USUARIO();
                 oUsuario.AlteraSenhaUsuario(idUsuario, FormsAuthentication.HashPasswordForStoringInConfigFile(novaSenha, "md5"), 1, idEmpresaLogado, idUsuarioLogado, "CA", Page.Request.UserHostName, Page.Request.Url.ToString());
+
+                email.EnviarEmail();
             }
             catch (Exception oException)
             {

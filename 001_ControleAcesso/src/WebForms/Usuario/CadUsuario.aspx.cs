@@ -62,13 +62,13 @@ namespace ControleAcesso.WebForms.Usuario
 
         private DsUSUARIO.USUARIODEPARTAMENTODataTable usuarioDepartamento
         {
-            get { return Utilitarios.GetSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento"); }
-            set { Utilitarios.AddSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento", value); }
+            get { return Utilitarios.GetSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento" + Request.QueryString["Id"]); }
+            set { Utilitarios.AddSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento" + Request.QueryString["Id"], value); }
         }
         private DsUSUARIO.USUARIOPERFILDataTable usuarioPerfil
         {
-            get { return Utilitarios.GetSession<DsUSUARIO.USUARIOPERFILDataTable>(Page, "usuarioPerfil"); }
-            set { Utilitarios.AddSession<DsUSUARIO.USUARIOPERFILDataTable>(Page, "usuarioPerfil", value); }
+            get { return Utilitarios.GetSession<DsUSUARIO.USUARIOPERFILDataTable>(Page, "usuarioPerfil" + Request.QueryString["Id"]); }
+            set { Utilitarios.AddSession<DsUSUARIO.USUARIOPERFILDataTable>(Page, "usuarioPerfil" + Request.QueryString["Id"], value); }
         }
         private decimal idUsuario
         {
@@ -352,9 +352,21 @@ namespace ControleAcesso.WebForms.Usuario
                             return;
                         }
 
-                        usuarioDepartamento.AddUSUARIODEPARTAMENTORow(idUsuario, decimal.Parse(strIdDepartUsuarioEscolar), 1, "XX", "XX", idUsuario.ToString() + strIdDepartUsuarioEscolar.ToString());
-                        usuarioPerfil.AddUSUARIOPERFILRow(idUsuario, decimal.Parse(strIdPerfilUsuarioEscolarSup), "XX", "XX", idUsuario.ToString() + strIdPerfilUsuarioEscolarSup.ToString());
+                        // Já na lista quando um salvar anterior falhou.
+                        if (usuarioDepartamento.FindByCompositeKey(idUsuario.ToString() + strIdDepartUsuarioEscolar.ToString()) == null)
+                            usuarioDepartamento.AddUSUARIODEPARTAMENTORow(idUsuario, decimal.Parse(strIdDepartUsuarioEscolar), 1, "XX", "XX", idUsuario.ToString() + strIdDepartUsuarioEscolar.ToString());
+                        if (usuarioPerfil.FindByCompositeKey(idUsuario.ToString() + strIdPerfilUsuarioEscolarSup.ToString()) == null)
+                            usuarioPerfil.AddUSUARIOPERFILRow(idUsuario, decimal.Parse(strIdPerfilUsuarioEscolarSup), "XX", "XX", idUsuario.ToString() + strIdPerfilUsuarioEscolarSup.ToString());
                     }
+                }
+                #endregion
+
+                #region Envia email com usuario e senha de acesso
+
+                // Antes de gravar: se o envio falha, nada é gravado e o cadastro pode ser salvo de novo.
+                if (Utilitarios.GetAcao() == AcoesPagina.Incluir)
+                {
+                    EnviarEmailUsuario(txtLogin.Text, senhaNova, txtEmail.Text, emailRemetente, emailNomeRemetente, emailSMTP, emailUsuarioAut, emailSenhaAut);
                 }
                 #endregion
 
@@ -364,14 +376,6 @@ namespace ControleAcesso.WebForms.Usuario
 
                 idUsuario = oUsuario.SalvarUsuario(row, txtLogin.Text, IdEmpresaLogada.ToString(), IdUsuarioLogado.ToString(), SiglaModulo,
                     Page.Request.UserHostName, Page.Request.Url.ToString(), this.Page, usuarioDepartamento, usuarioPerfil, Utilitarios.GetAcao());
-                #endregion
-
-                #region Envia email com usuario e senha de acesso
-
-                if (Utilitarios.GetAcao() == AcoesPagina.Incluir)
-                {
-                    EnviarEmailUsuario(txtLogin.Text, senhaNova, txtEmail.Text, emailRemetente, emailNomeRemetente, emailSMTP, emailUsuarioAut, emailSenhaAut);
-                }
                 #endregion
             }
             catch (Exception e)

@@ -29,15 +29,15 @@ namespace ControleAcesso.WebForms.Usuario
         /// </summary>
         private DsUSUARIO.USUARIODEPARTAMENTODataTable usuarioDepartamento
         {
-            // The table lives in session so rows added, removed or edited survive postbacks until
-            // Salvar sends them all at once.
+            // The table lives in session, one per user (Id), so rows added, removed or edited survive
+            // postbacks until Salvar sends them all at once.
             get
             {
-                return Utilitarios.GetSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento", false);
+                return Utilitarios.GetSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento" + Request.QueryString["Id"], false);
             }
             set
             {
-                Utilitarios.AddSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento", value);
+                Utilitarios.AddSession<DsUSUARIO.USUARIODEPARTAMENTODataTable>(Page, "usuarioDepartamento" + Request.QueryString["Id"], value);
             }
         }
         #endregion

@@ -30,8 +30,8 @@ namespace ControleAcesso.WebForms.Usuario
         public const string PaginaConsulta = "/WebForms/Usuario/ConsUsuario.aspx";
         private USUARIOPERFILDataTable usuarioPerfil
         {
-            get { return Utils.Classes.Utilitarios.GetSession<USUARIOPERFILDataTable>(this.Page, "usuarioPerfil", false); }
-            set { Utils.Classes.Utilitarios.AddSession<USUARIOPERFILDataTable>(this.Page, "usuarioPerfil", value); }
+            get { return Utils.Classes.Utilitarios.GetSession<USUARIOPERFILDataTable>(this.Page, "usuarioPerfil" + Request.QueryString["Id"], false); }
+            set { Utils.Classes.Utilitarios.AddSession<USUARIOPERFILDataTable>(this.Page, "usuarioPerfil" + Request.QueryString["Id"], value); }
         }
         private PERFILACESSODataTable perfilAcessoModulo
         {
@@ -223,8 +223,9 @@ namespace ControleAcesso.WebForms.Usuario
         {
             USUARIOPERFILDataTable dtModificada = new USUARIOPERFILDataTable();
             // Only added and deleted rows reach the database; GetChanges keeps deleted rows so
-            // Gravar can remove them, and rows loaded unchanged are left out.
-            dtModificada.Merge(usuarioPerfil.GetChanges(), true, MissingSchemaAction.Ignore);
+            // Gravar can remove them, and rows loaded unchanged are left out (none: nothing to merge).
+            if (usuarioPerfil.GetChanges() != null)
+                dtModificada.Merge(usuarioPerfil.GetChanges(), true, MissingSchemaAction.Ignore);
 
             using (OleDbConnection con = new OleDbConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {

@@ -37,7 +37,7 @@ namespace Integrador.Classes.RecPosCaixaFchtTit
                 _SelectCols.AppendLine("T.LINHA_DIGITAVEL, ");
                 _SelectCols.AppendLine("T.CODIGO_BARRA_NUMERICO, ");
                 _SelectCols.AppendLine("T.CAMINHO_BOLETO, ");
-                _SelectCols.AppendLine("T.PAGO NUMBER(1), ");
+                _SelectCols.AppendLine("T.PAGO, ");
                 _SelectCols.AppendLine("T.DATAPAGAMENTO, ");
                 _SelectCols.AppendLine("T.DATABAIXA, ");
                 _SelectCols.AppendLine("T.IDENTIFICADOR, ");

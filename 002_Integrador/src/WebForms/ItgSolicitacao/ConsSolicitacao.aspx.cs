@@ -346,6 +346,8 @@ namespace Integrador.WebForms.ItgSolicitacao
                         {
                             trans.Rollback();
                         }
+                        // The listed row goes back to its stored values, as the database did.
+                        drSelecionada.CancelEdit();
                         // The transaction is rolled back first, then only the error message is
                         // passed on to the outer handler, which shows it as an alert.
                         throw new Exception(ex.Message);
